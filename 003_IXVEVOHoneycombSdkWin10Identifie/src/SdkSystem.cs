@@ -1,0 +1,11 @@
+namespace IXVEVO.Honeycomb.Sdk.Win10.Identifiers
+{
+    /// <summary>
+    /// A new member needs entries in both SdkIdentifier description tables.
+    /// </summary>
+    public enum SdkSystem
+    {
+        Host,
+        Module,
+    }
+}

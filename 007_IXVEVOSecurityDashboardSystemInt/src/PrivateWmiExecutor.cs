@@ -1,0 +1,43 @@
+using System.Management;
+using IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP.Helper;
+
+namespace IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP;
+
+/// <summary>
+/// Runs a named method on the hpqBIntM instance and converts its OutData into a DataOut.
+/// </summary>
+public sealed class PrivateWmiExecutor : IWmiExecutor
+{
+    private const string Namespace = "root\\wmi";
+    private const string ClassName = "hpqBIntM";
+
+    public DataOut InvokeMethod(DataIn dataIn)
+    {
+        ManagementObject? management = null;
+
+        using (var managementClass = new ManagementClass(Namespace, ClassName, ObjectGetOptionsHelper.Empty))
+        {
+            // Only the last instance enumerated is kept.
+            foreach (var managementObject in managementClass.GetInstances().Cast<ManagementObject>())
+                management = managementObject;
+        }
+        
+        var inParameters = management!.GetMethodParameters(dataIn.GetMethod());
+        var input = WmiHelper.CreateInput(dataIn);
+        
+        inParameters["InData"] = input;
+        
+        var result = management.InvokeMethod(dataIn.GetMethod(), inParameters, InvokeMethodOptionsHelper.Empty);
+        
+        // The output is read before result is disposed, because it comes from result's embedded
+        // OutData object.
+        var output = WmiHelper.CreateOutput((ManagementBaseObject) result["OutData"]);
+        
+        result?.Dispose();
+        input.Dispose();
+        inParameters?.Dispose();
+        management.Dispose();
+        
+        return output;
+    }
+}
