@@ -255,7 +255,7 @@ namespace SecurityUpdateStatus
             get { return _Stage; }
             set { Setter(ref _Stage, value); }
         }
-        protected InstallStage _Stage = InstallStage.Pending;
+        protected InstallStage _Stage = InstallStage.None;
         
         public Int64 Chunk
         {

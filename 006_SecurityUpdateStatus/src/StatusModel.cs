@@ -71,10 +71,10 @@ namespace SecurityUpdateStatus
             // set for the life of this model.
             if (!this.IsInitialLoadout)
             {
-                // The stored value is an integer turned into a DateTime. The flag is set only
-                // while the current local time is before it.
+                // The stored value is an integer turned into a UTC DateTime. The flag is set only
+                // while the current UTC time is before it.
                 var hurryUntil = Value.AsDateTime(Reg.ReadInt("State", "Installer.ChannelHurryUntil"));
-                this.IsInitialLoadout = DateTime.Now < hurryUntil;
+                this.IsInitialLoadout = DateTime.UtcNow < hurryUntil;
             }
 
             var ufid = Reg.ReadString("State", "BMS.OEMFingerprint");

@@ -78,7 +78,7 @@ namespace SecurityUpdateStatus.res {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Installation failed with {0} error when {1}..
+        ///   Looks up a localized string similar to Installation failed with {0} error..
         /// </summary>
         public static string InstallDetail_FailedWithMsierror {
             get {
