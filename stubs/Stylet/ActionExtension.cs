@@ -1,0 +1,81 @@
+// Stand-in for Stylet's s:Action markup extension (Stylet is not served here). On an ICommand property
+// (Command="{s:Action Save}") it gives a command, on an event (Click="{s:Action Save}") a handler; both
+// call the named public method on the element's DataContext, passing the command parameter or the
+// event arguments when the method takes one parameter.
+using System.Reflection;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Markup;
+
+namespace Stylet;
+
+[MarkupExtensionReturnType(typeof(object))]
+public class ActionExtension : MarkupExtension
+{
+    public ActionExtension()
+    {
+    }
+
+    public ActionExtension(string method)
+    {
+        Method = method;
+    }
+
+    [ConstructorArgument("method")]
+    public string Method { get; set; } = string.Empty;
+
+    public override object ProvideValue(IServiceProvider serviceProvider)
+    {
+        var target = serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
+        if (target?.TargetObject is not DependencyObject element)
+        {
+            // Inside a template or style the real target is only known when the markup is applied.
+            return this;
+        }
+
+        var invoker = new ActionInvoker(element, Method);
+        return target.TargetProperty switch
+        {
+            DependencyProperty { PropertyType: var type } when type == typeof(ICommand) => invoker,
+            PropertyInfo { PropertyType: var type } when type == typeof(ICommand) => invoker,
+            EventInfo eventInfo => invoker.CreateHandler(eventInfo.EventHandlerType!),
+            // Attached events are set through their static Add…Handler(DependencyObject, handler) method.
+            MethodInfo addHandler when addHandler.GetParameters().Length == 2 => invoker.CreateHandler(addHandler.GetParameters()[1].ParameterType),
+            _ => throw new InvalidOperationException($"s:Action {Method} can only be set on an ICommand property or an event.")
+        };
+    }
+
+    private sealed class ActionInvoker(DependencyObject element, string methodName) : ICommand
+    {
+        public event EventHandler? CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object? parameter) => true;
+
+        public void Execute(object? parameter) => Invoke(parameter);
+
+        public Delegate CreateHandler(Type handlerType)
+            => Delegate.CreateDelegate(handlerType, this, typeof(ActionInvoker).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance)!);
+
+        private void OnEvent(object sender, EventArgs e) => Invoke(e);
+
+        private void Invoke(object? argument)
+        {
+            object? model = element switch
+            {
+                FrameworkElement frameworkElement => frameworkElement.DataContext,
+                FrameworkContentElement contentElement => contentElement.DataContext,
+                _ => null
+            } ?? throw new InvalidOperationException($"s:Action {methodName}: the element has no DataContext.");
+
+            MethodInfo method = model.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length <= 1)
+                                ?? throw new InvalidOperationException($"s:Action: {model.GetType().FullName} has no public method {methodName} with at most one parameter.");
+
+            method.Invoke(model, method.GetParameters().Length == 0 ? null : [argument]);
+        }
+    }
+}
