@@ -8,7 +8,9 @@ namespace Stylet;
 
 public static class Execute
 {
-    public static bool InDesignMode => DesignerProperties.GetIsInDesignMode(new DependencyObject());
+    /// <summary>True inside a XAML designer, which overrides the design-mode property's default.</summary>
+    public static bool InDesignMode
+        => (bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue;
 
     /// <summary>Runs the action now on the UI thread, or queues it there without waiting.</summary>
     public static void OnUIThread(Action action)
