@@ -199,6 +199,10 @@ namespace IXVEVO.SureRun.Ready
                 case Result.CtorError:
                     result = "An error occurred in the constructor.";
                     break;
+                case Result.CouldNotSendMessage:
+                    result = "The message could not be sent to Sure Run, or Sure Run " +
+                    "did not respond in time.";
+                    break;
                 default:
                     return Result.InvalidErrorValue;
             }
@@ -350,6 +354,7 @@ namespace IXVEVO.SureRun.Ready
                 ClearFallbackAction(cmd);
                 var msg = $"{_pipe.Name}:{cmd}:{payload}";
                 HpLogger.Log.Information($"Sending message " + msg);
+                _waitingForResponse = true;
                 var writeTask = _pipe.SendMessage(msg);
 
                 if (writeTask == null)
@@ -364,12 +369,12 @@ namespace IXVEVO.SureRun.Ready
                 if (timedOut)
                 {
                     HpLogger.Log.Error(
-                        $"Message send timed out after {MsgTimeout} seconds.");
+                        $"Message send timed out after {MsgTimeout} ms.");
                 }
 
                 if(timedOut || !writeTask.Result)
                 {
-                    if (!writeTask.Result && writeTask.Exception != null)
+                    if (!timedOut && !writeTask.Result && writeTask.Exception != null)
                     {
                         throw new SrraException(writeTask.Exception,
                             Result.CouldNotSendMessage, msg);
@@ -383,6 +388,10 @@ namespace IXVEVO.SureRun.Ready
             catch(SrraException innerExc)
             {
                 DoFallbackAction(cmd, payload, innerExc);
+            }
+            finally
+            {
+                _waitingForResponse = false;
             }
             
             ParseResponse();
@@ -695,7 +704,8 @@ namespace IXVEVO.SureRun.Ready
         public Result Install(string manifestFilePath,
             string manifestSigPath, MonitorState monitorState)
         {
-            return MethodFirewall(() =>
+            Result inner = Result.Success;
+            Result outer = MethodFirewall(() =>
                 {
                     HpLogger.Log.TraceIn(
                         $"manifestFilePath={manifestFilePath}," +
@@ -705,11 +715,12 @@ namespace IXVEVO.SureRun.Ready
                     byte[] manifest = File.ReadAllBytes(manifestFilePath);
                     byte[] signature = File.ReadAllBytes(manifestSigPath);
 
-                    Install(manifest, signature, monitorState);
+                    inner = Install(manifest, signature, monitorState);
 
                     HpLogger.Log.TraceOut();
                 },
                 MethodBase.GetCurrentMethod());
+            return outer != Result.Success ? outer : inner;
         }
 
         public Result Install(byte[] manifest, byte[] signature, MonitorState monitorState)
@@ -743,7 +754,8 @@ namespace IXVEVO.SureRun.Ready
         public Result UpdateManifest(string manifestFilePath,
             string manifestSigPath)
         {
-            return MethodFirewall(() =>
+            Result inner = Result.Success;
+            Result outer = MethodFirewall(() =>
                 {
                     HpLogger.Log.TraceIn(
                         $"manifestFilePath={manifestFilePath}," +
@@ -752,11 +764,12 @@ namespace IXVEVO.SureRun.Ready
                     byte[] manifest = File.ReadAllBytes(manifestFilePath);
                     byte[] signature = File.ReadAllBytes(manifestSigPath);
 
-                    UpdateManifest(manifest, signature);
+                    inner = UpdateManifest(manifest, signature);
 
                     HpLogger.Log.TraceOut();
                 },
                 MethodBase.GetCurrentMethod());
+            return outer != Result.Success ? outer : inner;
         }
 
         public Result UpdateManifest(byte[] manifest, byte[] signature)
