@@ -12,7 +12,8 @@ namespace IXVEVO.SureRun.Ready.Helper
     {
         public static IRegistryWriter LocalMachineWrite(string path)
         {
-            return new RegistryKeyWriter(Registry.LocalMachine.OpenSubKey(path, true));
+            using var hive = LocalMachine();
+            return new RegistryKeyWriter(hive.OpenSubKey(path, true));
         }
 
         /// <summary>
@@ -21,12 +22,16 @@ namespace IXVEVO.SureRun.Ready.Helper
         /// </summary>
         public static IRegistryWriter LocalMachineCreate(string path, bool writable, bool create, bool isVolatile)
         {
+            using var hive = LocalMachine();
             var key = create
-                ? Registry.LocalMachine.CreateSubKey(path, writable,
+                ? hive.CreateSubKey(path, writable,
                     isVolatile ? RegistryOptions.Volatile : RegistryOptions.None)
-                : Registry.LocalMachine.OpenSubKey(path, writable);
+                : hive.OpenSubKey(path, writable);
             return new RegistryKeyWriter(key);
         }
+
+        private static RegistryKey LocalMachine() =>
+            RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default);
 
         private sealed class RegistryKeyWriter : IRegistryWriter
         {
