@@ -12,6 +12,11 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Modules.Hosts
         EntryAssembly,
 
         /// <summary>
+        /// Another name for <see cref="EntryAssembly"/>, the name the locator uses.
+        /// </summary>
+        ApplicationDirectory = EntryAssembly,
+
+        /// <summary>
         /// The %PROGRAMDATA% directory.
         /// </summary>
         CommonApplicationData,
