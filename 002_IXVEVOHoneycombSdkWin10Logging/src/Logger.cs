@@ -16,7 +16,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Logging
         public Logger(SdkIdentifier sdkIdentifier, LoggerConfiguration configuration, bool enabled = true)
         {
             // Produces a header such as "[Module] [Scanner]". The indexer throws
-            // KeyNotFoundException for any system other than Host or Module. The header becomes
+            // KeyNotFoundException for a system missing from the table. The header becomes
             // part of the template, so any braces in the description are parsed as placeholders.
             _header = $"[{DescriptionsBySdkSystem[sdkIdentifier.System]}] [{sdkIdentifier.Description}]";
 
@@ -171,12 +171,14 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Logging
         private State _state;
 
         /// <summary>
-        /// Only these two systems are mapped, and the constructor depends on this lookup.
+        /// Every system is mapped, and the constructor depends on this lookup.
         /// </summary>
         private static readonly Dictionary<SdkSystem, string> DescriptionsBySdkSystem = new()
         {
             [SdkSystem.Host] = "Host",
-            [SdkSystem.Module] = "Module"
+            [SdkSystem.Module] = "Module",
+            [SdkSystem.Presentation] = "Presentation",
+            [SdkSystem.ClientSecurityManager] = "ClientSecurityManager"
         };
     }
 }

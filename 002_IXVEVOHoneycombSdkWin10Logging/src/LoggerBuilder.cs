@@ -18,6 +18,15 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Logging
     /// </summary>
     public class LoggerBuilder
     {
+        /// <summary>
+        /// For a builder whose directory resolver and identifier are given to
+        /// <see cref="Build(ISdkDirectoryResolver, SdkIdentifier, bool)"/>; its sinks come from
+        /// configuration actions.
+        /// </summary>
+        public LoggerBuilder() : this(null!, null!)
+        {
+        }
+
         public LoggerBuilder(ISdkDirectoryResolver sdkDirectoryResolver, SdkIdentifier sdkIdentifier)
         {
             _sdkDirectoryResolver = sdkDirectoryResolver;
@@ -150,6 +159,25 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Logging
             return this;
         }
 
+        /// <summary>
+        /// Runs the action on the shared configuration at once, so it adds its sinks or enrichers
+        /// in call order.
+        /// </summary>
+        public LoggerBuilder AddLoggerConfigurationAction(Action<LoggerConfiguration> action)
+        {
+            action(_loggerConfiguration);
+
+            return this;
+        }
+
+        public ILogger Build(ISdkDirectoryResolver sdkDirectoryResolver, SdkIdentifier sdkIdentifier, bool enabled)
+        {
+            _sdkDirectoryResolver = sdkDirectoryResolver;
+            _sdkIdentifier = sdkIdentifier;
+
+            return Build(enabled);
+        }
+
         public ILogger Build(bool enabled = true, Action<LoggerConfiguration>? customizationDelegate = null)
         {
             // The delegate runs first, so it can add sinks or enrichers before the logger is
@@ -174,8 +202,8 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Logging
         private string GetLogFilename(SdkIdentifier sdkIdentifier) =>
             _sdkDirectoryResolver.GetSdkIdentifierPathFragment(sdkIdentifier) + "..log";
 
-        private readonly ISdkDirectoryResolver _sdkDirectoryResolver;
-        private readonly SdkIdentifier _sdkIdentifier;
+        private ISdkDirectoryResolver _sdkDirectoryResolver;
+        private SdkIdentifier _sdkIdentifier;
         private readonly LoggerConfiguration _loggerConfiguration = new();
     }
 }

@@ -34,12 +34,16 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Identifiers
         {
             { SdkSystem.Host, 100 },
             { SdkSystem.Module, 100 },
+            { SdkSystem.Presentation, 100 },
+            { SdkSystem.ClientSecurityManager, 100 },
         };
 
         private static readonly Dictionary<SdkSystem, Regex> DescriptionRegexesBySdkSystem = new()
         {
             { SdkSystem.Host, new(@"^([\p{L}\d_\- ])+$", RegexOptions.Compiled | RegexOptions.IgnoreCase) },
             { SdkSystem.Module, new(@"^([\p{L}\d_\- ])+$", RegexOptions.Compiled | RegexOptions.IgnoreCase) },
+            { SdkSystem.Presentation, new(@"^([\p{L}\d_\- ])+$", RegexOptions.Compiled | RegexOptions.IgnoreCase) },
+            { SdkSystem.ClientSecurityManager, new(@"^([\p{L}\d_\- ])+$", RegexOptions.Compiled | RegexOptions.IgnoreCase) },
         };
         #endregion
 

@@ -7,5 +7,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Identifiers
     {
         Host,
         Module,
+        Presentation,
+        ClientSecurityManager,
     }
 }

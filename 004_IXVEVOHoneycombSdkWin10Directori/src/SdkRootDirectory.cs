@@ -9,4 +9,9 @@ public enum SdkRootDirectory
       CommonApplicationData
     , LocalApplicationData
     , RoamingApplicationData
+      // The settings' shared root and the elevated process's root are the machine-wide folder;
+      // the host's bootstrap logs go to the user's local folder.
+    , SharedData = CommonApplicationData
+    , Symendpoint = CommonApplicationData
+    , Host = LocalApplicationData
 }
