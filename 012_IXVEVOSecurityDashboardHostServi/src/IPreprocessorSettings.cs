@@ -1,0 +1,9 @@
+using IXVEVO.SecurityDashboard.Sdk.Configuration;
+
+namespace IXVEVO.SecurityDashboard.Host.Services;
+
+/// <summary>Settings fixed when the program is built.</summary>
+public interface IPreprocessorSettings
+{
+    BuildType BuildType { get; }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Modules;
+
+public interface IHaveDisplayVersion
+{
+    string DisplayVersion { get; }
+}

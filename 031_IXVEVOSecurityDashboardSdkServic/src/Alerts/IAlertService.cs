@@ -1,0 +1,10 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.Alerts;
+
+/// <summary>Counts the alerts the user has not seen yet.</summary>
+public interface IAlertService
+{
+    /// <summary>Marks every alert up to now as seen.</summary>
+    void SetLastViewedTime();
+
+    int GetTotalUnreadAlerts();
+}
