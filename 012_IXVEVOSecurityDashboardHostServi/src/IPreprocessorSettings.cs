@@ -1,4 +1,3 @@
-using IXVEVO.SecurityDashboard.Sdk.Configuration;
 
 namespace IXVEVO.SecurityDashboard.Host.Services;
 
