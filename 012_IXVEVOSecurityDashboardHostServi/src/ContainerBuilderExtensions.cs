@@ -41,12 +41,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services
             // list is read once, at first resolution, and then reused.
             containerBuilder.Register(context => new DigitalSignatureService(CertificateSupportedOrganizationNames.GetList())).As<IDigitalSignatureService>().SingleInstance();
             containerBuilder.RegisterType<SignedProcessMessagingClient>().As<IProcessMessagingClient>().SingleInstance();
-            // This registration and the next are separate, so Autofac builds two distinct
-            // SystemInterfaceManager singletons. Resolving ISystemInterfaceManager and IConnection
-            // gives different objects. Merge them into one registration with both As calls if they
-            // must share state.
-            containerBuilder.RegisterType<SystemInterfaceManager>().As<ISystemInterfaceManager>().SingleInstance();
-            containerBuilder.RegisterType<SystemInterfaceManager>().As<IConnection>().SingleInstance();
+            // One registration for both interfaces: the manager that serves the pipes is the one
+            // that knows whether the elevated process is connected.
+            containerBuilder.RegisterType<SystemInterfaceManager>().As<ISystemInterfaceManager>().As<IConnection>().SingleInstance();
             containerBuilder.RegisterType<RegistryWrapper>().As<IRegistry>().SingleInstance();
             containerBuilder.RegisterType<FeatureByteReader>().As<IFeatureByteReader>().SingleInstance();
             containerBuilder.RegisterType<RegistryService>().As<IRegistryService>().SingleInstance();

@@ -1,0 +1,8 @@
+namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.ModuleApi;
+
+/// <summary>
+/// Handles the requests of the module-API pipe.
+/// </summary>
+public interface IModuleApiMessageHandler : IMessageHandler
+{
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Host.Services
+{
+    public sealed class SignedProcessMessagingClient : IProcessMessagingClient
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.Blackjack
+{
+    public interface IBlackjackService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.TaskScheduler
+{
+    public interface ITaskSchedulerService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.Tpm
+{
+    public interface ITpmService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.Uefi
+{
+    public interface IUefiService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace IXVEVO.SecurityDashboard.Sdk.Services.Wmi.HP
+{
+    public interface IPrivateWmiService
+    {
+    }
+}
