@@ -15,6 +15,11 @@ namespace IXVEVO.SecurityDashboard.Host.Services
         void LoadModules(IEnumerable<IModuleInfo> moduleInfos);
 
         IEnumerable<IModule> GetLoadedModules();
+
+        /// <summary>
+        /// Drops the modules of these module infos, matched by SDK identifier.
+        /// </summary>
+        void UnloadModules(IEnumerable<IModuleInfo> moduleInfos);
     }
 
     /// <summary>
@@ -59,6 +64,15 @@ namespace IXVEVO.SecurityDashboard.Host.Services
                 {
                     _hostLogger.Error(e, "Module {@SdkIdentifier} could not be created", moduleInfo.SdkIdentifier);
                 }
+            }
+        }
+
+        public void UnloadModules(IEnumerable<IModuleInfo> moduleInfos)
+        {
+            var ids = moduleInfos.Select(x => x.SdkIdentifier.Id).ToHashSet();
+            lock (_modules)
+            {
+                _modules.RemoveAll(x => ids.Contains(x.SdkIdentifier.Id));
             }
         }
 

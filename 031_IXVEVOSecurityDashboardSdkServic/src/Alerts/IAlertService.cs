@@ -1,3 +1,5 @@
+using IXVEVO.Honeycomb.Sdk.Win10.Identifiers;
+
 namespace IXVEVO.SecurityDashboard.Sdk.Services.Alerts;
 
 /// <summary>Counts the alerts the user has not seen yet.</summary>
@@ -7,4 +9,7 @@ public interface IAlertService
     void SetLastViewedTime();
 
     int GetTotalUnreadAlerts();
+
+    /// <summary>Replaces the module's alerts with <paramref name="alerts"/>.</summary>
+    void UpdateAlerts(SdkIdentifier sdkIdentifier, IEnumerable<IAlert> alerts);
 }

@@ -1,0 +1,7 @@
+namespace IXVEVO.SecurityDashboard.Host.Services.AgentUpload
+{
+    public interface IAgentUpload
+    {
+        Task<AgentUploadResult> UploadLogs(List<LogBundle> logBundles);
+    }
+}
