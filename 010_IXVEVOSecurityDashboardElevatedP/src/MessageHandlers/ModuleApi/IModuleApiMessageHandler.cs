@@ -1,3 +1,5 @@
+using IXVEVO.SecurityDashboard.Host.Messaging.ModuleApi;
+
 namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.ModuleApi;
 
 /// <summary>
@@ -5,4 +7,5 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.ModuleApi;
 /// </summary>
 public interface IModuleApiMessageHandler : IMessageHandler
 {
+    InvokeModuleApiResponse HandleInvokeModuleApiRequest(InvokeModuleApiRequest request);
 }

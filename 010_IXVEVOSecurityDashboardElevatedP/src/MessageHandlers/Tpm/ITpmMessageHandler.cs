@@ -1,3 +1,5 @@
+using IXVEVO.SecurityDashboard.Host.Messaging.Tpm;
+
 namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Tpm;
 
 /// <summary>
@@ -5,4 +7,5 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Tpm;
 /// </summary>
 public interface ITpmMessageHandler : IMessageHandler
 {
+    ClearAllKeysResponse HandleClearAllKeysRequest(ClearAllKeysRequest request);
 }

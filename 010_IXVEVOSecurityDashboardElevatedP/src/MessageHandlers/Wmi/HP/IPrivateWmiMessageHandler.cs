@@ -1,3 +1,5 @@
+using IXVEVO.SecurityDashboard.Host.Messaging.Wmi.HP;
+
 namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Wmi.HP;
 
 /// <summary>
@@ -5,4 +7,5 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Wmi.HP;
 /// </summary>
 public interface IPrivateWmiMessageHandler : IMessageHandler
 {
+    InvokeWmiMethodResponse HandleInvokeWmiMethodRequest(InvokeWmiMethodRequest request);
 }

@@ -1,0 +1,78 @@
+using System.IO.Compression;
+using IXVEVO.Honeycomb.Sdk.Win10.Directories;
+using IXVEVO.Honeycomb.Sdk.Win10.Logging.Hosts;
+using IXVEVO.SecurityDashboard.Host.Messaging;
+using IXVEVO.SecurityDashboard.Host.Messaging.LogCollection;
+
+namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection;
+
+/// <summary>
+/// Bundles the log files of the elevated process's SDK logs directory into a zip file in its data
+/// directory, deletes such bundles, and clears the log files.
+/// </summary>
+public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
+{
+    private readonly IHostLogger _hostLogger;
+    private readonly ISdkDirectories _sdkDirectories;
+
+    public LogCollectionMessageHandler(IHostLogger hostLogger, ISdkDirectoryResolver sdkDirectoryResolver)
+    {
+        _hostLogger = hostLogger;
+        _sdkDirectories = sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Symendpoint);
+    }
+
+    private string BundleDirectory => Path.Join(_sdkDirectories.ResolveDataDirectory(Program.SdkIdentifier), "LogBundles");
+
+    public CollectBundleResponse HandleCollectBundleRequest(CollectBundleRequest request) =>
+        ResponseBuilder.Answer<CollectBundleResponse, CollectBundleResponseBody>(
+            _hostLogger, request, new CollectBundleResponse(request.Metadata.CorrelationId), body =>
+            {
+                Directory.CreateDirectory(BundleDirectory);
+                var bundlePath = Path.Join(BundleDirectory, $"Logs-{DateTime.UtcNow:yyyyMMddHHmmssfff}.zip");
+
+                using (var bundle = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
+                {
+                    foreach (var logFile in LogFiles())
+                    {
+                        // The log being written stays open, so it is read with shared access.
+                        using var source = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+                        using var entry = bundle.CreateEntry(Path.GetRelativePath(_sdkDirectories.LogsDirectory, logFile)).Open();
+                        source.CopyTo(entry);
+                    }
+                }
+
+                body.Locations = new List<string> { bundlePath };
+            });
+
+    public DeleteBundleResponse HandleDeleteBundleRequest(DeleteBundleRequest request) =>
+        ResponseBuilder.Answer<DeleteBundleResponse, BaseResponseBody>(
+            _hostLogger, request, new DeleteBundleResponse(request.Metadata.CorrelationId), _ =>
+            {
+                foreach (var logBundle in request.Body.LogBundles)
+                {
+                    // Only bundles that this handler collected are deleted.
+                    var bundlePath = Path.GetFullPath(logBundle);
+                    if (Path.GetDirectoryName(bundlePath) != Path.GetFullPath(BundleDirectory))
+                    {
+                        throw new UnauthorizedAccessException($"{logBundle} is not a log bundle");
+                    }
+
+                    File.Delete(bundlePath);
+                }
+            });
+
+    public ClearLogsResponse HandleClearLogsRequest(ClearLogsRequest request) =>
+        ResponseBuilder.Answer<ClearLogsResponse, BaseResponseBody>(
+            _hostLogger, request, new ClearLogsResponse(request.Metadata.CorrelationId), _ =>
+            {
+                foreach (var logFile in LogFiles())
+                {
+                    File.Delete(logFile);
+                }
+            });
+
+    private IEnumerable<string> LogFiles() =>
+        Directory.Exists(_sdkDirectories.LogsDirectory)
+            ? Directory.GetFiles(_sdkDirectories.LogsDirectory, "*", SearchOption.AllDirectories)
+            : Array.Empty<string>();
+}

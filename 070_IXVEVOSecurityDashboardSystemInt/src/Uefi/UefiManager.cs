@@ -1,0 +1,5 @@
+namespace IXVEVO.SecurityDashboard.SystemInterfaces.Uefi;
+
+public sealed class UefiManager : IUefiManager
+{
+}
