@@ -82,9 +82,23 @@ internal static class Program
         // The result is kept until the container is built, because the logger does not exist yet
         // at this point.
         var removeCurrentDirFromDllSearchOrderResult = SetDllDirectory(string.Empty);
+        var host = CreateHostBuilder(removeCurrentDirFromDllSearchOrderResult).Build();
+
+        // Runs until the console lifetime signals shutdown, for example on Ctrl+C.
+        await host.RunAsync();
+        // Keeps the mutex reachable until the host stops, so it is not collected and released
+        // while this copy is still running.
+        GC.KeepAlive(singleInstanceMutex);
+    }
+
+    /// <summary>
+    /// The host as Main runs it; tests build the same container from here.
+    /// </summary>
+    internal static IHostBuilder CreateHostBuilder(bool removeCurrentDirFromDllSearchOrderResult)
+    {
         // Autofac replaces the default provider, so components registered here and hosted services
         // share one container.
-        var host = new HostBuilder()
+        return new HostBuilder()
             .UseServiceProviderFactory(new AutofacServiceProviderFactory())
             .ConfigureContainer<ContainerBuilder>(
                 containerBuilder =>
@@ -250,13 +264,6 @@ internal static class Program
             .ConfigureServices(
                 a => a.AddHostedService<ModuleLoadingService>()
             )
-            .UseConsoleLifetime()
-            .Build();
-
-        // Runs until the console lifetime signals shutdown, for example on Ctrl+C.
-        await host.RunAsync();
-        // Keeps the mutex reachable until the host stops, so it is not collected and released
-        // while this copy is still running.
-        GC.KeepAlive(singleInstanceMutex);
+            .UseConsoleLifetime();
     }
 }
