@@ -8,7 +8,7 @@ using MahApps.Metro.SimpleChildWindow;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.ToastNotification
 {
-    public partial class ToastNotificationContent : ChildWindow
+    public partial class ToastNotificationContent : MahApps.Metro.SimpleChildWindow.ChildWindow
     {
         public ToastNotificationContent(string title, CustomToastControl customToastControl, bool autoClose = true)
         {

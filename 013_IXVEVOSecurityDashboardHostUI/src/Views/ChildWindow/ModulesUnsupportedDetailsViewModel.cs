@@ -43,10 +43,10 @@ public sealed class ModulesUnsupportedDetailsViewModel
             // bare "  - " line.
             switch (unsupportedAssembly.Reason)
             {
-                case UnsupportedAssemblyInfo.UnsupportedReason.SDK_VERSION:
+                case UnsupportedAssemblyInfo.UnsupportedReason.UnsupportedSDKVersion:
                     reasonText = Strings.UnsupportedReasonSDKVersion;
                     break;
-                case UnsupportedAssemblyInfo.UnsupportedReason.UNPROTECTED:
+                case UnsupportedAssemblyInfo.UnsupportedReason.UnprotectedModulePath:
                     reasonText = Strings.UnsupportedReasonUnprotected;
                     break;
             }

@@ -5,6 +5,7 @@ using IXVEVO.SecurityDashboard.Sdk.Services.ChildWindow;
 using IXVEVO.SecurityDashboard.Sdk.UI;
 using IXVEVO.SecurityDashboard.Sdk.UI.ChildWindow;
 using Stylet;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.Views.Notifications
 {
