@@ -1,6 +1,7 @@
 // Stand-in for Stylet's s:Action markup extension (Stylet is not served here). On an ICommand property
 // (Command="{s:Action Save}") it gives a command, on an event (Click="{s:Action Save}") a handler; both
-// call the named public method on the element's DataContext, passing the command parameter or the
+// call the named public method on the element's View.ActionTarget (inherited, set to the view model
+// when a view is bound), or on its DataContext where no target is set, passing the command parameter or the
 // event arguments when the method takes one parameter.
 using System.Reflection;
 using System.Windows;
@@ -64,12 +65,12 @@ public class ActionExtension : MarkupExtension
 
         private void Invoke(object? argument)
         {
-            object? model = element switch
+            object? model = View.GetActionTarget(element) ?? element switch
             {
                 FrameworkElement frameworkElement => frameworkElement.DataContext,
                 FrameworkContentElement contentElement => contentElement.DataContext,
                 _ => null
-            } ?? throw new InvalidOperationException($"s:Action {methodName}: the element has no DataContext.");
+            } ?? throw new InvalidOperationException($"s:Action {methodName}: the element has no action target or DataContext.");
 
             MethodInfo method = model.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
                                     .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length <= 1)

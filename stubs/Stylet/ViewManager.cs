@@ -1,7 +1,7 @@
 // Stand-in for Stylet's IViewManager, ViewManager and ViewManagerConfig (Stylet is not served here).
 // The view for a view model is the type named like it without the trailing "Model"
 // (…ViewModel → …View), looked up in the view model's assembly and the configured assemblies,
-// created through the configured factory and bound by DataContext. One view is kept per view model.
+// created through the configured factory and bound by DataContext and View.ActionTarget. One view is kept per view model.
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -50,6 +50,8 @@ public class ViewManager : IViewManager
         {
             frameworkElement.DataContext = model;
         }
+
+        View.SetActionTarget(view, model);
 
         _views.AddOrUpdate(model, view);
         return view;
