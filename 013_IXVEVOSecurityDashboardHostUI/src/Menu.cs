@@ -3,9 +3,11 @@ namespace IXVEVO.SecurityDashboard.Host.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
 using IXVEVO.Honeycomb.Sdk.Win10.Messaging.InProcess;
+using IXVEVO.SecurityDashboard.Host.Services.Messages;
 using IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow;
 using IXVEVO.SecurityDashboard.Sdk.Modules;
 using IXVEVO.SecurityDashboard.Sdk.UI;
@@ -92,6 +94,32 @@ public class Menu : IMenu
     private static string AboutNormalHighContrastDarkIconUri => "pack://application:,,,/IXVEVO.SecurityDashboard.Host.UI;component/Resources/Images/Info_White.png";
     private static string AboutHoverHighContrastDarkIconUri => "pack://application:,,,/IXVEVO.SecurityDashboard.Host.UI;component/Resources/Images/Info_Cyan.png";
     private static string AboutSelectedHighContrastDarkIconUri => "pack://application:,,,/IXVEVO.SecurityDashboard.Host.UI;component/Resources/Images/Info_Black.png";
+
+    /// <summary>
+    /// Each upper item's Command and each lower item's OptionsCommand publishes the message of its
+    /// page; RootViewModel shows the page and selects the item.
+    /// </summary>
+    public Menu(IMessageQueue messageQueue, IViewManager viewManager)
+    {
+        _messageQueue = messageQueue;
+        _viewManager = viewManager;
+
+        UpperItems = new List<MenuItem>
+        {
+            new() { Label = Resources.Strings.MenuItem_Dashboard, Command = new PublishCommand(_messageQueue.Publish<HomeMessage>) },
+            new() { Label = Resources.Strings.MenuItem_SecurityAlerts, Command = new PublishCommand(_messageQueue.Publish<AlertsMessage>) },
+            new() { Label = Resources.Strings.MenuItem_Settings, Command = new PublishCommand(_messageQueue.Publish<SettingsMessage>) },
+        };
+
+        LowerItems = new List<OptionsMenuItem>
+        {
+            new() { Label = Resources.Strings.MenuItem_Help, OptionsCommand = new PublishCommand(_messageQueue.Publish<HelpMessage>) },
+            new() { Label = Resources.Strings.MenuItem_About, OptionsCommand = new PublishCommand(_messageQueue.Publish<AboutMessage>) },
+        };
+
+        UpdateThumbnails();
+        SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
+    }
 
     /// <summary>
     /// Items are located by their localized Label, not by position. A renamed resource string means
@@ -287,5 +315,18 @@ public class Menu : IMenu
             // Reuses the SelectedThumbnail just built, so the highlight matches the new theme.
             selectedTile.Thumbnail = selectedTile.SelectedThumbnail;
         }
+    }
+
+    private sealed class PublishCommand(Action publish) : ICommand
+    {
+        public event EventHandler? CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object? parameter) => true;
+
+        public void Execute(object? parameter) => publish();
     }
 }

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow;
 using IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow;
+using IXVEVO.SecurityDashboard.Sdk.Services.ChildWindow;
 using IXVEVO.SecurityDashboard.Sdk.UI.ChildWindow;
 using static IXVEVO.SecurityDashboard.Host.UI.ChildWindow.IHostChildWindowManager;
 
@@ -14,7 +15,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.ChildWindow;
 /// Shows the host's dialogs over the open console window, in its child-window container, and
 /// completes with what each dialog closed with. Callable from any thread.
 /// </summary>
-public sealed class ChildWindowManager : IHostChildWindowManager
+public sealed class ChildWindowManager : IHostChildWindowManager, IChildWindowService
 {
     /// <summary>
     /// A dialog closed without choosing a button (its close button) answers Cancel.
@@ -33,6 +34,9 @@ public sealed class ChildWindowManager : IHostChildWindowManager
     public Task ShowShutdownWindow(int delaySeconds) => Show(() => new ShutdownView(delaySeconds));
 
     public Task ShowAlertDetailsDialog(AlertDetailsDialogView dialogView) => Show(() => dialogView);
+
+    public Task<object?> ShowCustomDialog(string title, CustomDialogControl content)
+        => Show(() => new CustomContentView(title, content));
 
     /// <summary>
     /// The view model is the dialog's data context; true means the user chose to send.
