@@ -33,28 +33,30 @@ public class ChildWindow : ContentControl
     /// <summary>Raised once the window has closed and <see cref="ChildWindowResult"/> is set.</summary>
     public event RoutedEventHandler? ClosingFinished;
 
-    public void Close() => CloseWith(null);
+    public bool Close() => CloseWith(null);
 
-    public void Close(object? result) => CloseWith(result);
+    public bool Close(object? result) => CloseWith(result);
 
-    public void Close(CloseReason reason) => CloseWith(null);
+    public bool Close(CloseReason reason) => CloseWith(null);
 
-    public void Close(CloseReason reason, object? result) => CloseWith(result);
+    public bool Close(CloseReason reason, object? result) => CloseWith(result);
 
-    /// <summary>Closes unless <see cref="OnClosing"/> cancels: hides the control, keeps the result and raises ClosingFinished.</summary>
-    private void CloseWith(object? result)
+    /// <summary>Closes unless <see cref="OnClosing"/> cancels: hides the control, keeps the result and raises ClosingFinished.
+    /// Returns whether it closed.</summary>
+    private bool CloseWith(object? result)
     {
         var args = new CancelEventArgs();
         OnClosing(args);
         if (args.Cancel)
         {
-            return;
+            return false;
         }
 
         _autoCloseTimer?.Stop();
         ChildWindowResult = result;
         Visibility = Visibility.Collapsed;
         ClosingFinished?.Invoke(this, new RoutedEventArgs());
+        return true;
     }
 
     protected virtual void OnClosing(CancelEventArgs e)

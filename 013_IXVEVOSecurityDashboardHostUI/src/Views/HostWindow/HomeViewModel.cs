@@ -6,6 +6,7 @@ using System.Windows;
 using IXVEVO.Honeycomb.Sdk.Win10.Common;
 using IXVEVO.Honeycomb.Sdk.Win10.Messaging.InProcess;
 using IXVEVO.SecurityDashboard.Sdk.UI;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 using IXVEVO.SecurityDashboard.Host.UI.Resources;
 using IXVEVO.SecurityDashboard.Host.Services;
 using IXVEVO.SecurityDashboard.Host.Services.Messages;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using IXVEVO.SecurityDashboard.Host.UI.Views.Managers;
 using ContentPresenter = System.Windows.Controls.ContentPresenter;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow

@@ -16,6 +16,7 @@ using IXVEVO.SecurityDashboard.Sdk.Services;
 using IXVEVO.SecurityDashboard.Sdk.Services.Alerts;
 using IXVEVO.SecurityDashboard.Sdk.Services.AppHealth;
 using IXVEVO.SecurityDashboard.Sdk.UI;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 using Stylet;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow

@@ -19,6 +19,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         #region Constructor
         public RootView()
         {
+            InitializeComponent();
         }
         #endregion Constructor
 

@@ -12,6 +12,7 @@ using IXVEVO.SecurityDashboard.Host.UI.Resources;
 using IXVEVO.SecurityDashboard.Sdk.Modules;
 using IXVEVO.SecurityDashboard.Sdk.Services.Browser;
 using IXVEVO.SecurityDashboard.Sdk.UI;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 
 using JetBrains.Annotations;
 

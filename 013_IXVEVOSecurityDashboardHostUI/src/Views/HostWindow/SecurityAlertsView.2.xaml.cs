@@ -13,6 +13,7 @@ using IXVEVO.Honeycomb.Sdk.Win10.Messaging.InProcess;
 using IXVEVO.SecurityDashboard.Host.UI.ChildWindow;
 using IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow;
 using IXVEVO.SecurityDashboard.Sdk.UI;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 using Stylet;
 using IXVEVO.SecurityDashboard.Host.Services.Alerts;
 using IXVEVO.SecurityDashboard.Host.Services.Messages;

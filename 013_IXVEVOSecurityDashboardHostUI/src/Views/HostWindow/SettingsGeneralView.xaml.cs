@@ -1,4 +1,3 @@
-using IXVEVO.SecurityDashboard.Host.UI.Behaviors;
 using System.Windows.Controls;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow;

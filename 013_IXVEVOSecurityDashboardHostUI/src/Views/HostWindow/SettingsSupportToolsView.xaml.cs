@@ -1,4 +1,3 @@
-using IXVEVO.SecurityDashboard.Host.UI.Controls;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
