@@ -212,7 +212,7 @@ public class RootViewModel : Conductor<IScreen>
         // Opening the browser can take keyboard focus. The element that had focus before is
         // focused again afterwards.
         var currentFocus = Keyboard.FocusedElement;
-        _browserNavigate.OpenUrl(new Uri("https://help.example/console/11.0/index.html"));
+        _browserNavigate.OpenUrl(new Uri(UrlConstants.HelpUrl));
         Keyboard.Focus(currentFocus);
     }
 

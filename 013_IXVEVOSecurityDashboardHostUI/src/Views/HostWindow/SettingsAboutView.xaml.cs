@@ -26,7 +26,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
         private String GetFeedbackUrl()
         {
-            StringBuilder strb = new StringBuilder("https://feedback.example/securitysurvey");
+            StringBuilder strb = new StringBuilder(UrlConstants.FeedbackUrl);
 
             // add culture specific "Q_Language" argument eg "Q_Language=en"
             var culture = CultureInfo.CurrentUICulture;
