@@ -12,6 +12,7 @@ using IXVEVO.SecurityDashboard.Host.UI.Resources;
 using IXVEVO.SecurityDashboard.Sdk.Modules;
 using IXVEVO.SecurityDashboard.Sdk.Services.Browser;
 using IXVEVO.SecurityDashboard.Sdk.UI;
+using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 
 using JetBrains.Annotations;
 
@@ -211,7 +212,7 @@ public class RootViewModel : Conductor<IScreen>
         // Opening the browser can take keyboard focus. The element that had focus before is
         // focused again afterwards.
         var currentFocus = Keyboard.FocusedElement;
-        _browserNavigate.OpenUrl(new Uri("https://help.example/console/11.0/index.html"));
+        _browserNavigate.OpenUrl(new Uri(UrlConstants.HelpUrl));
         Keyboard.Focus(currentFocus);
     }
 
