@@ -26,6 +26,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.ToastNotification
                 tcs.TrySetResult(toastNotificationContent.ChildWindowResult);
             };
             toastNotificationContent.ClosingFinished += onClosingFinished;
+            this.ToastContent.Content = toastNotificationContent;
 
             return await tcs.Task;
         }
