@@ -1,10 +1,5 @@
-using System.Windows.Controls;
-using IXVEVO.SecurityDashboard.Host.UI.Resources;
 using IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow;
 using IXVEVO.SecurityDashboard.Sdk.Services.ChildWindow;
-using IXVEVO.SecurityDashboard.Sdk.UI;
-using IXVEVO.SecurityDashboard.Sdk.UI.ChildWindow;
-using Stylet;
 using IViewManager = IXVEVO.SecurityDashboard.Sdk.UI.IViewManager;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.Views.Notifications
@@ -13,30 +8,11 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.Notifications
     /// The notification-area entry for modules that were unloaded; Details opens
     /// ModulesUnloadedDetailsView in a child window.
     /// </summary>
-    public sealed class ModulesUnloadedNotificationViewModel : Screen
+    public sealed class ModulesUnloadedNotificationViewModel : ModulesDetailsNotificationViewModel<ModulesUnloadedDetailsViewModel>
     {
-        private readonly IViewManager _viewManager;
-        private readonly IChildWindowService _childWindowService;
-
         public ModulesUnloadedNotificationViewModel(IViewManager viewManager, IChildWindowService childWindowService)
+            : base(viewManager, childWindowService)
         {
-            _viewManager = viewManager;
-            _childWindowService = childWindowService;
-        }
-
-        public async Task ShowDetails()
-        {
-            var detailsView = (CustomDialogControl)_viewManager.CreateAndBindViewForModelIfNecessary(
-                _viewManager.GetViewModel<ModulesUnloadedDetailsViewModel>());
-
-            await _childWindowService.ShowCustomDialog(Strings.WarningWindowName, detailsView);
-
-            // The details view model is a single instance, so its view is shown again next time;
-            // it is taken out of the closed window so it can be placed in a new one.
-            if (detailsView.Parent is ContentControl closedWindowContent)
-            {
-                closedWindowContent.Content = null;
-            }
         }
     }
 }
