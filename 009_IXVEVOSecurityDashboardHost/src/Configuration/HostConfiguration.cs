@@ -20,9 +20,10 @@ namespace IXVEVO.SecurityDashboard.Host.Configuration
         /// </param>
         public HostConfiguration(ILocalizationSettings localizationSettings, SdkIdentifier sdkIdentifier)
         {
-            // Only a host-system identifier is accepted; any other system makes construction fail
-            // before a property is set, so no partially built configuration exists.
-            if (sdkIdentifier.System != SdkSystem.Host)
+            // Only a host-system identifier is accepted (this host's own, App.SdkIdentifier, is a
+            // Presentation host); any other system makes construction fail before a property is
+            // set, so no partially built configuration exists.
+            if (sdkIdentifier.System is not (SdkSystem.Host or SdkSystem.Presentation))
                 throw new ArgumentException("SDK identifier does not identify a host system.", nameof(sdkIdentifier));
 
             SdkIdentifier = sdkIdentifier;
