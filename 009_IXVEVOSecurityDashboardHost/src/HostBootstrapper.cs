@@ -242,7 +242,9 @@ public sealed class HostBootstrapper : BootstrapperBase
                 .With<TypeDestructuringPolicy>()
         ).As<ICustomDestructuringPolicies>().SingleInstance();
 
-        baseContainerBuilder.Register<ICustomLoggingPolicies>(_ => CustomLoggingPolicies.Create()).As<ICustomLoggingPolicies>().SingleInstance();
+        baseContainerBuilder.Register<ICustomLoggingPolicies>(c => CustomLoggingPolicies.Create()
+            .With(WellKnownPolicies.FromSettings(c.Resolve<ILoggerSettings>(), c.Resolve<ISdkDirectoryResolver>(), App.SdkIdentifier))
+        ).As<ICustomLoggingPolicies>().SingleInstance();
 
         baseContainerBuilder.Register(c => HostSettings.LoadAsync(
                     c.Resolve<ISdkConfigurationManager>(),
@@ -363,7 +365,7 @@ public sealed class HostBootstrapper : BootstrapperBase
                     verifyCodeSignature,
                     requireAuthenticodeSignedAssemblies,
                     requireSignedAssemblemblySignature,
-                    allowPlainTextAssemblyPublicKey: true,
+                    enableNetworkRevocationChecks: true,
                     requireSignedAssemblies,
                     trustedModuleAssemblyCertificates
                 );

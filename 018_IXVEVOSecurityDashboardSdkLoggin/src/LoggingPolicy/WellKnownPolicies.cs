@@ -1,5 +1,6 @@
 using IXVEVO.Honeycomb.Sdk.Win10.Directories;
 using IXVEVO.Honeycomb.Sdk.Win10.Identifiers;
+using IXVEVO.SecurityDashboard.Sdk.Configuration;
 using Serilog;
 using Serilog.Events;
 using Serilog.Formatting.Compact;
@@ -40,6 +41,28 @@ public static class WellKnownPolicies
             minimumLevel,
             outputTemplate,
             rollingInterval: RollingInterval.Day));
+
+    /// <summary>
+    /// The sink the logger settings choose, as the host's bootstrap logger chooses it: none when
+    /// logging is disabled, the debugger output for Stdout, otherwise a file in the host's logs
+    /// directory in the settings' format.
+    /// </summary>
+    public static ILoggingPolicy? FromSettings(ILoggerSettings settings, ISdkDirectoryResolver resolver, SdkIdentifier sdkIdentifier)
+    {
+        const string outputTemplate = "[{UtcTimestamp:yyyy-MM-ddTHH:mm:ss.fffzzz} {Level:u3}] [T:{ThreadId}] {Message:lj}{NewLine}{Exception}";
+        if (!settings.LoggingEnabled)
+        {
+            return null;
+        }
+
+        return (settings.LogDestination, settings.LogFormat) switch
+        {
+            (LogDestination.Stdout, _) => CreateHumanReadableDebug(settings.MinimumLogLevel, outputTemplate.Replace("{Message:lj}", "[{ProcessId}] {Message:lj}")),
+            (LogDestination.File, LogFormat.Compact) => CreateCompactJsonFile(resolver.ResolveSdkDirectories(SdkRootDirectory.Host), sdkIdentifier, settings.MinimumLogLevel, outputTemplate),
+            (LogDestination.File, LogFormat.Plain) => CreateHumanReadableFile(resolver.ResolveSdkDirectories(SdkRootDirectory.Host), sdkIdentifier, settings.MinimumLogLevel, outputTemplate),
+            _ => null
+        };
+    }
 
     /// <summary>
     /// The identifier's data folder name is its path fragment.
