@@ -142,12 +142,15 @@ public sealed class ModuleAssemblyLocator : IModuleAssemblyLocator
             // outside the root and is caught by the walk below.
             String searchDirectory = Path.GetFullPath(moduleAssemblySearchParameters.RelativeDirectory is not null ? Path.Join(rootSearchDirectory, moduleAssemblySearchParameters.RelativeDirectory) : rootSearchDirectory);
 
-            var rootSearchDirectoryInfo = new DirectoryInfo(rootSearchDirectory);
-            var searchDirectoryInfo = new DirectoryInfo(searchDirectory);
             var searchDirectoryIsOrIsChildOfRootSearchDirectory = false;
 
             try
             {
+                // A root this machine does not have (an empty special folder) fails here and is
+                // skipped like any other invalid parameter.
+                var rootSearchDirectoryInfo = new DirectoryInfo(rootSearchDirectory);
+                var searchDirectoryInfo = new DirectoryInfo(searchDirectory);
+
                 // Walks the parents up to the drive root; the search directory is accepted only if
                 // it equals the root itself or lies beneath it.
                 for (DirectoryInfo? directoryInfo = searchDirectoryInfo;

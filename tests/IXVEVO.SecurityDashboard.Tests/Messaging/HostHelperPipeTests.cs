@@ -14,6 +14,7 @@ using Xunit;
 
 namespace IXVEVO.SecurityDashboard.Tests.Messaging;
 
+[Collection("HostHelperPipes")]
 public class HostHelperPipeTests
 {
     private static ContainerBuilder WithLogger(ContainerBuilder builder)
