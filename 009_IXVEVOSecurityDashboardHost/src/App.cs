@@ -25,6 +25,12 @@ namespace IXVEVO.SecurityDashboard.Host
             base.OnStartup(e);
             UI.Styles.Initialize(this);
             SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
+
+            // Stylet's order: OnStart (single instance, switches), ConfigureBootstrapper, Launch;
+            // the application's exit runs OnExit.
+            HostBootstrapper bootstrapper = new();
+            bootstrapper.Setup(this);
+            bootstrapper.Start(e.Args);
         }
 
         private void SystemEvents_UserPreferenceChanged(object sender, UserPreferenceChangedEventArgs e)
