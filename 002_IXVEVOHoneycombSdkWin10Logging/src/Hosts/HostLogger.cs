@@ -1,5 +1,9 @@
 using Autofac;
+using IXVEVO.Honeycomb.Sdk.Win10.Directories;
+using IXVEVO.SecurityDashboard.Host.Services;
+using IXVEVO.SecurityDashboard.Sdk.Configuration;
 using IXVEVO.SecurityDashboard.Sdk.Logging;
+using IXVEVO.SecurityDashboard.Sdk.Logging.LoggingPolicy;
 using Serilog;
 using Serilog.Events;
 
@@ -32,10 +36,13 @@ public sealed class HostLogger : IHostLogger
 
     /// <summary>
     /// Builds the logger from the policies registered in the container; without registered logging
-    /// policies it has no sink.
+    /// policies its sink follows the registered logger settings, as the host's does.
     /// </summary>
     public static HostLogger Create(IComponentContext context) => new(
-        context.ResolveOptional<ICustomLoggingPolicies>() ?? CustomLoggingPolicies.Create(),
+        context.ResolveOptional<ICustomLoggingPolicies>() ?? CustomLoggingPolicies.Create().With(
+            context.TryResolve(out ILoggerSettings? settings)
+                ? WellKnownPolicies.FromSettings(settings, context.Resolve<ISdkDirectoryResolver>(), context.Resolve<IHostSettings>().SdkIdentifier)
+                : null),
         context.ResolveOptional<ICustomDestructuringPolicies>() ?? CustomDestructuringPolicies.Create());
 
     public bool IsEnabled(LogEventLevel level) => _logger.IsEnabled(level);

@@ -46,6 +46,9 @@ public sealed class ElevatedProcessTests : IDisposable
 
     public ElevatedProcessTests()
     {
+        // The helper's settings file, as an install lays it down (its plainest form: all defaults).
+        Directory.CreateDirectory(Path.Join(_root, "config"));
+        File.WriteAllText(Path.Join(_root, "config", Program.SdkIdentifier.Id.ToString("D") + ".json"), "{}");
         _helper = Program.CreateHostBuilder(true)
             .ConfigureContainer<ContainerBuilder>(x => x.RegisterInstance<ISdkDirectoryResolver>(new TempDirectoryResolver(_root)))
             .Build();
