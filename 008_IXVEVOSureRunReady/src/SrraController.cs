@@ -200,7 +200,7 @@ namespace IXVEVO.SureRun.Ready
                     result = "An error occurred in the constructor.";
                     break;
                 case Result.CouldNotSendMessage:
-                    result = "The message could not be sent to Sure Run, or Sure Run " +
+                    result = "The message could not be sent to the service, or the service " +
                     "did not respond in time.";
                     break;
                 default:

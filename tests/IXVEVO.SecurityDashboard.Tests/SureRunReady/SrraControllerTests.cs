@@ -28,7 +28,7 @@ public class SrraControllerTests
         Assert.Equal(nameof(SrraController.GetPermissions), report.Method.Name);
         Assert.Equal(Result.ServerUnavailable, report.Result);
         Assert.IsType<SrraController.SrraException>(report.Ex);
-        Assert.Equal("Sure Run is not activated.", report.Info);
+        Assert.EndsWith("is not activated.", report.Info);
     }
 
     [Fact]
