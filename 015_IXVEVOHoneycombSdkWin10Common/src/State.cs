@@ -8,7 +8,6 @@ public struct State
 {
     public static class Value
     {
-        public const int Initial = 0;
         public const int Instantiated = 1;
         public const int Ready = 2;
         public const int Disposing = int.MaxValue - 1;

@@ -6,7 +6,7 @@ namespace IXVEVO.Honeycomb.Sdk.Win10.Services.DigitalSignature;
 /// </summary>
 public static class CertificateSupportedOrganizationNames
 {
-    public const string HpInc = "HP Inc.";
+    public const string HpInc = "IXVEVO Inc.";
 
     public static IReadOnlyList<string> GetList() => [HpInc];
 }

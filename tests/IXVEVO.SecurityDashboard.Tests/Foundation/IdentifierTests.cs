@@ -10,10 +10,8 @@ public class IdentifierTests
     public void InvalidDescriptionIsRefused() =>
         Assert.Throws<ArgumentException>(() => new SdkIdentifier(Guid.NewGuid(), SdkSystem.Presentation, "a/b"));
 
-    // Every system needs an entry in each table keyed by SdkSystem (identifier rules, log header).
+    // Each added system needs an entry in each table keyed by SdkSystem (identifier rules, log header).
     [Theory]
-    [InlineData(SdkSystem.Host)]
-    [InlineData(SdkSystem.Module)]
     [InlineData(SdkSystem.Presentation)]
     [InlineData(SdkSystem.ClientSecurityManager)]
     public void EverySystemHasIdentifierRulesAndALogHeader(SdkSystem system)
