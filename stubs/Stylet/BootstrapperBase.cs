@@ -5,10 +5,9 @@ using System.Windows;
 
 namespace Stylet;
 
-/// <summary>Gives window and child-window hosts the window that is currently active.</summary>
+/// <summary>The bootstrapper as the window manager's configuration; the host registers it and calls no member of it.</summary>
 public interface IWindowManagerConfig
 {
-    Window? GetActiveWindow();
 }
 
 public abstract class BootstrapperBase : IWindowManagerConfig
@@ -35,9 +34,6 @@ public abstract class BootstrapperBase : IWindowManagerConfig
     }
 
     public abstract object GetInstance(Type type);
-
-    public Window? GetActiveWindow()
-        => Application.Windows.OfType<Window>().FirstOrDefault(window => window.IsActive) ?? Application.MainWindow;
 
     /// <summary>First step of Start, before any container exists.</summary>
     protected virtual void OnStart()

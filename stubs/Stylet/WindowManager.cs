@@ -1,16 +1,11 @@
-// Stand-in for Stylet's IWindowManager and WindowManager (Stylet is not served here): shows the
+// Stand-in for Stylet's WindowManager (Stylet is not served here): shows the
 // window that the view manager finds for a view model, and runs the screen lifecycle with it
 // (activated when shown, closed when the window closes).
 using System.Windows;
 
 namespace Stylet;
 
-public interface IWindowManager
-{
-    void ShowWindow(object viewModel);
-}
-
-public class WindowManager : IWindowManager
+public class WindowManager
 {
     private readonly IViewManager _viewManager;
 
