@@ -1,8 +1,7 @@
 // Stand-in for Stylet's s:Action markup extension (Stylet is not served here). On an ICommand property
-// (Command="{s:Action Save}") it gives a command, on an event (Click="{s:Action Save}") a handler; both
-// call the named public method on the element's View.ActionTarget (inherited, set to the view model
-// when a view is bound), or on its DataContext where no target is set, passing the command parameter or the
-// event arguments when the method takes one parameter.
+// (Command="{s:Action Save}") it gives a command that calls the named public method on the element's
+// View.ActionTarget (inherited, set to the view model when a view is bound), or on its DataContext
+// where no target is set, passing the command parameter when the method takes one parameter.
 using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
@@ -34,15 +33,11 @@ public class ActionExtension : MarkupExtension
             return this;
         }
 
-        var invoker = new ActionInvoker(element, Method);
         return target.TargetProperty switch
         {
-            DependencyProperty { PropertyType: var type } when type == typeof(ICommand) => invoker,
-            PropertyInfo { PropertyType: var type } when type == typeof(ICommand) => invoker,
-            EventInfo eventInfo => invoker.CreateHandler(eventInfo.EventHandlerType!),
-            // Attached events are set through their static Add…Handler(DependencyObject, handler) method.
-            MethodInfo addHandler when addHandler.GetParameters().Length == 2 => invoker.CreateHandler(addHandler.GetParameters()[1].ParameterType),
-            _ => throw new InvalidOperationException($"s:Action {Method} can only be set on an ICommand property or an event.")
+            DependencyProperty { PropertyType: var type } when type == typeof(ICommand) => new ActionInvoker(element, Method),
+            PropertyInfo { PropertyType: var type } when type == typeof(ICommand) => new ActionInvoker(element, Method),
+            _ => throw new InvalidOperationException($"s:Action {Method} can only be set on an ICommand property.")
         };
     }
 
@@ -56,14 +51,7 @@ public class ActionExtension : MarkupExtension
 
         public bool CanExecute(object? parameter) => true;
 
-        public void Execute(object? parameter) => Invoke(parameter);
-
-        public Delegate CreateHandler(Type handlerType)
-            => Delegate.CreateDelegate(handlerType, this, typeof(ActionInvoker).GetMethod(nameof(OnEvent), BindingFlags.NonPublic | BindingFlags.Instance)!);
-
-        private void OnEvent(object sender, EventArgs e) => Invoke(e);
-
-        private void Invoke(object? argument)
+        public void Execute(object? argument)
         {
             object? model = View.GetActionTarget(element) ?? element switch
             {
