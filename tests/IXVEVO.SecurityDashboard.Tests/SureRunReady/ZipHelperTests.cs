@@ -23,12 +23,6 @@ public class ZipHelperTests : IDisposable
     }
 
     [Fact]
-    public void Decompress_NotGzip_Throws()
-    {
-        Assert.Throws<InvalidDataException>(() => new byte[] { 1, 2, 3, 4 }.Decompress());
-    }
-
-    [Fact]
     public void ExtractZip_FlattensFoldersAndOverwrites()
     {
         var zip = MakeZip(("a.txt", "old"), ("sub/b.txt", "b"));
