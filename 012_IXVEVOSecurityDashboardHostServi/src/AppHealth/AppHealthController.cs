@@ -31,7 +31,8 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AppHealth
                 .Subscribe<ModuleHealthMessage>(ModuleHealthMessage.MessageTypeId, HandleModuleHealthMessage);
         }
 
-        public ApplicationHealth GetCurrentAppHealth() => _currentAppHealth;
+        // Asked of the modules loaded now: Start runs before any module is loaded.
+        public ApplicationHealth GetCurrentAppHealth() => ComputeAppHealth();
 
         private void HandleModuleHealthMessage(ModuleHealthMessage message)
         {

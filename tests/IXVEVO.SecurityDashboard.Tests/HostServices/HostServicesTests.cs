@@ -73,14 +73,18 @@ public class HostServicesTests
     {
         StatusModule a = new(ModuleA) { ModuleHealth = ApplicationHealth.Healthy };
         StatusModule b = new(ModuleB) { ModuleHealth = ApplicationHealth.Healthy };
-        IContainer host = Host(x => x.RegisterInstance(new Modules(a, b)).As<IModuleLoader>());
+        List<IModule> loaded = [];
+        IContainer host = Host(x => x.RegisterInstance(new Modules(loaded)).As<IModuleLoader>());
         List<IMessage> appHealthMessages = Record(host, AppHealthMessage.MessageTypeId);
         IAppHealthController appHealth = host.Resolve<IAppHealthController>();
         IModuleUpdateHealth moduleHealth = host.Resolve<IModuleUpdateHealth>();
+
+        // As in the host, the modules load after the controller has started.
+        loaded.AddRange([a, b]);
         Assert.Equal(ApplicationHealth.Healthy, appHealth.GetCurrentAppHealth());
 
-        ((ModuleUpdateHealth)moduleHealth).UpdateHealth(ModuleB, ApplicationHealth.Error);
-        ((ModuleUpdateHealth)moduleHealth).UpdateHealth(ModuleA, ApplicationHealth.Warning);
+        moduleHealth.UpdateHealth(ModuleB, ApplicationHealth.Error);
+        moduleHealth.UpdateHealth(ModuleA, ApplicationHealth.Warning);
 
         Assert.Equal(ApplicationHealth.Error, appHealth.GetCurrentAppHealth());
         Assert.Single(appHealthMessages);
@@ -152,7 +156,7 @@ public class HostServicesTests
         public bool ShowColorBar { get; set; }
     }
 
-    private sealed class Modules(params IModule[] modules) : IModuleLoader
+    private sealed class Modules(params List<IModule> modules) : IModuleLoader
     {
         public void LoadModules(IEnumerable<IModuleInfo> moduleInfos) { }
         public void UnloadModules(IEnumerable<IModuleInfo> moduleInfos) { }
