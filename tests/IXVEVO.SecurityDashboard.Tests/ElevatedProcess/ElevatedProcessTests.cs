@@ -46,9 +46,10 @@ public sealed class ElevatedProcessTests : IDisposable
 
     public ElevatedProcessTests()
     {
-        // The helper's settings file, as an install lays it down (its plainest form: all defaults).
+        // The helper's settings file, as an install lays it down, with its log written to a text file.
         Directory.CreateDirectory(Path.Join(_root, "config"));
-        File.WriteAllText(Path.Join(_root, "config", Program.SdkIdentifier.Id.ToString("D") + ".json"), "{}");
+        File.WriteAllText(Path.Join(_root, "config", Program.SdkIdentifier.Id.ToString("D") + ".json"),
+            """{"LoggingEnabled": true, "LogDestination": "File", "LogFormat": "Text"}""");
         _helper = Program.CreateHostBuilder(true)
             .ConfigureContainer<ContainerBuilder>(x => x.RegisterInstance<ISdkDirectoryResolver>(new TempDirectoryResolver(_root)))
             .Build();
@@ -104,29 +105,30 @@ public sealed class ElevatedProcessTests : IDisposable
     }
 
     [Fact]
-    public async Task LogCollectionBundlesDeletesAndClearsLogFiles()
+    public async Task LogCollectionBundlesDeletesAndClearsTheProgramsLogFiles()
     {
         await Serve<ILogCollectionMessageHandler>("LogCollection");
-        var logs = Resolve<ISdkDirectoryResolver>().ResolveSdkDirectories(SdkRootDirectory.Symendpoint).LogsDirectory;
-        Directory.CreateDirectory(Path.Join(logs, "old"));
-        File.WriteAllText(Path.Join(logs, "helper.log"), "first");
-        File.WriteAllText(Path.Join(logs, "old", "helper.log"), "second");
+        Resolve<ILogger>().Information("helper line");
         var logCollection = new LogCollectionService(new GuidFactory(), _host, Resolve<ILogger>());
 
         var bundle = Assert.Single(await logCollection.CollectLogBundles());
         using (var zip = ZipFile.OpenRead(bundle))
         {
-            Assert.Equal(new[] { "helper.log", Path.Join("old", "helper.log") }, zip.Entries.Select(x => x.FullName).Order());
+            using var log = new StreamReader(Assert.Single(zip.Entries).Open());
+            Assert.Contains("helper line", log.ReadToEnd());
         }
 
-        // Only bundles are deleted: a log file named as a bundle stays.
-        await logCollection.DeleteLogBundles(new List<string> { Path.Join(logs, "helper.log") });
-        Assert.True(File.Exists(Path.Join(logs, "helper.log")));
+        // Only bundles are deleted: a file outside the bundle folder stays.
+        var logs = Resolve<ISdkDirectoryResolver>().ResolveSdkDirectories(SdkRootDirectory.Host).LogsDirectory;
+        var logFile = Assert.Single(Directory.GetFiles(logs));
+        await logCollection.DeleteLogBundles(new List<string> { logFile });
+        Assert.True(File.Exists(logFile));
         await logCollection.DeleteLogBundles(new List<string> { bundle });
         Assert.False(File.Exists(bundle));
 
         await logCollection.ClearLogFiles();
-        Assert.Empty(Directory.GetFiles(logs, "*", SearchOption.AllDirectories));
+        using var empty = ZipFile.OpenRead(Assert.Single(await logCollection.CollectLogBundles()));
+        Assert.Empty(empty.Entries);
     }
 
     // TPM, public and private WMI reach their Windows boundary; the error comes back in the body.
@@ -173,7 +175,9 @@ public sealed class ElevatedProcessTests : IDisposable
 
     private sealed class TempDirectoryResolver(string root) : ISdkDirectoryResolver, ISdkDirectories
     {
-        public ISdkDirectories ResolveSdkDirectories(SdkRootDirectory rootDirectory) => this;
+        // The Symendpoint root (settings, data) is the folder itself; every other root is a folder beneath it.
+        public ISdkDirectories ResolveSdkDirectories(SdkRootDirectory rootDirectory) =>
+            rootDirectory == SdkRootDirectory.Symendpoint ? this : new TempDirectoryResolver(Path.Join(root, rootDirectory.ToString()));
         public string GetSdkIdentifierPathFragment(SdkIdentifier sdkIdentifier) => sdkIdentifier.Id.ToString("D");
         public string ResolveDataDirectory(SdkIdentifier sdkIdentifier) => Path.Join(root, "data", GetSdkIdentifierPathFragment(sdkIdentifier));
         public string ConfigDirectory => Path.Join(root, "config");

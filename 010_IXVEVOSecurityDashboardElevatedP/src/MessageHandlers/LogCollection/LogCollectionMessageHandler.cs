@@ -7,18 +7,21 @@ using IXVEVO.SecurityDashboard.Host.Messaging.LogCollection;
 namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection;
 
 /// <summary>
-/// Bundles the log files of the elevated process's SDK logs directory into a zip file in its data
-/// directory, deletes such bundles, and clears the log files.
+/// Bundles the log files that the host and the elevated process write (the logs directory under the
+/// SDK's Host root) into a zip file in the elevated process's data directory, deletes such bundles,
+/// and clears the log files.
 /// </summary>
 public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
 {
     private readonly IHostLogger _hostLogger;
     private readonly ISdkDirectories _sdkDirectories;
+    private readonly string _logsDirectory;
 
     public LogCollectionMessageHandler(IHostLogger hostLogger, ISdkDirectoryResolver sdkDirectoryResolver)
     {
         _hostLogger = hostLogger;
         _sdkDirectories = sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Symendpoint);
+        _logsDirectory = sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Host).LogsDirectory;
     }
 
     private string BundleDirectory => Path.Join(_sdkDirectories.ResolveDataDirectory(Program.SdkIdentifier), "LogBundles");
@@ -36,7 +39,7 @@ public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
                     {
                         // The log being written stays open, so it is read with shared access.
                         using var source = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
-                        using var entry = bundle.CreateEntry(Path.GetRelativePath(_sdkDirectories.LogsDirectory, logFile)).Open();
+                        using var entry = bundle.CreateEntry(Path.GetRelativePath(_logsDirectory, logFile)).Open();
                         source.CopyTo(entry);
                     }
                 }
@@ -72,7 +75,7 @@ public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
             });
 
     private IEnumerable<string> LogFiles() =>
-        Directory.Exists(_sdkDirectories.LogsDirectory)
-            ? Directory.GetFiles(_sdkDirectories.LogsDirectory, "*", SearchOption.AllDirectories)
+        Directory.Exists(_logsDirectory)
+            ? Directory.GetFiles(_logsDirectory, "*", SearchOption.AllDirectories)
             : Array.Empty<string>();
 }
