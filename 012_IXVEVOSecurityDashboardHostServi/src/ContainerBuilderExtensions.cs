@@ -58,10 +58,10 @@ namespace IXVEVO.SecurityDashboard.Host.Services
             containerBuilder.RegisterType<BlackjackService>().As<IBlackjackService>().SingleInstance();
             containerBuilder.RegisterType<BiosPasswordService>().As<IBiosPasswordService>().SingleInstance();
             containerBuilder.RegisterType<ModuleApiInvokerService>().As<IModuleApiInvoker>().SingleInstance();
-            // One registration exposes three interfaces, so the loader, the unsupported-assembly
-            // list and the unloaded-assembly list all resolve to the same instance. Splitting it
-            // would give each interface its own, separately filled, state.
-            containerBuilder.RegisterType<HostModuleAssemblyLoader>().As<IModuleAssemblyLoader>().As<IUnsupportedAssemblies>().As<IUnloadedAssemblies>().SingleInstance();
+            // One registration exposes three interfaces and the class (for ModuleCleanup), so the
+            // loader, the unsupported-assembly list and the unloaded-assembly list all resolve to
+            // the same instance. Splitting it would give each its own, separately filled, state.
+            containerBuilder.RegisterType<HostModuleAssemblyLoader>().AsSelf().As<IModuleAssemblyLoader>().As<IUnsupportedAssemblies>().As<IUnloadedAssemblies>().SingleInstance();
             containerBuilder.RegisterType<ModuleLoader>().As<IModuleLoader>().SingleInstance();
             containerBuilder.RegisterType<ModuleDisplayOrder>().As<IModuleDisplayOrder>().SingleInstance();
             containerBuilder.RegisterType<CustomModuleAssemblyLocator>().As<ICustomModuleAssemblyLocator>().SingleInstance();

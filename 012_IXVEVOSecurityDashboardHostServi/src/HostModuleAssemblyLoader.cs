@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Autofac;
 using IXVEVO.Honeycomb.Sdk.Win10.Logging.Hosts;
+using IXVEVO.Honeycomb.Sdk.Win10.Modules;
 using IXVEVO.Honeycomb.Sdk.Win10.Modules.Hosts;
 using IXVEVO.Honeycomb.Sdk.Win10.Services.DigitalSignature;
 
@@ -51,6 +52,15 @@ namespace IXVEVO.SecurityDashboard.Host.Services
                 .Where(x => !x.ModuleInfos.Any(keptModuleInfos.Contains))
                 .Select(x => new UnloadedAssemblyInfo(x.GetType().Assembly))
                 .ToArray();
+        }
+
+        /// <summary>
+        /// Records a module assembly whose modules were dropped after loading, because their scope
+        /// could not be built or they could not start.
+        /// </summary>
+        public void AddUnloadedAssembly(IModuleAssembly moduleAssembly)
+        {
+            UnloadedAssemblies = UnloadedAssemblies.Append(new UnloadedAssemblyInfo(moduleAssembly.GetType().Assembly)).ToArray();
         }
     }
 }

@@ -9,7 +9,8 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Alerts
 {
     /// <summary>
     /// Holds the alerts each module reports and counts those newer than the time the user last
-    /// viewed the alerts page.
+    /// viewed the alerts page. Alert times are UTC (the alerts page shows them in local time), so the
+    /// last-viewed time is kept in UTC too.
     /// </summary>
     public sealed class AlertService : IAlertService, IAlertResolver
     {
@@ -29,7 +30,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Alerts
             _messageQueue.Publish(new AlertsUpdatedMessage(sdkIdentifier));
         }
 
-        public void SetLastViewedTime() => _lastViewedTime = DateTime.Now;
+        public void SetLastViewedTime() => _lastViewedTime = DateTime.UtcNow;
 
         public int GetTotalUnreadAlerts() => _alerts.Values.SelectMany(a => a).Count(a => a.DateTime > _lastViewedTime);
 

@@ -97,13 +97,14 @@ public class HostServicesTests
         List<IMessage> updates = Record(host, AlertsUpdatedMessage.MessageTypeId);
         IAlertService alerts = host.Resolve<IAlertService>();
 
-        alerts.UpdateAlerts(ModuleA, [new AlertBasic { DateTime = DateTime.Now.AddMinutes(-5) }, new AlertBasic { DateTime = DateTime.Now.AddMinutes(-1) }]);
+        // Alert times are UTC; outside UTC a count against local time is off by the zone's offset.
+        alerts.UpdateAlerts(ModuleA, [new AlertBasic { DateTime = DateTime.UtcNow.AddMinutes(-5) }, new AlertBasic { DateTime = DateTime.UtcNow.AddMinutes(-1) }]);
         Assert.Equal(2, alerts.GetTotalUnreadAlerts());
 
         alerts.SetLastViewedTime();
         Assert.Equal(0, alerts.GetTotalUnreadAlerts());
 
-        alerts.UpdateAlerts(ModuleB, [new AlertBasic { DateTime = DateTime.Now.AddMinutes(1) }]);
+        alerts.UpdateAlerts(ModuleB, [new AlertBasic { DateTime = DateTime.UtcNow.AddMinutes(1) }]);
         Assert.Equal(1, alerts.GetTotalUnreadAlerts());
         Assert.Equal(2, host.Resolve<IAlertResolver>().GetAllAlerts()[ModuleA].Count());
         Assert.Same(ModuleB, Assert.IsType<AlertsUpdatedMessage>(updates[1]).SdkIdentifier);

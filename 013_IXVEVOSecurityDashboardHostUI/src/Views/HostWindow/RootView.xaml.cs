@@ -238,6 +238,8 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                     // It is cleared only after a command ran. A click that selects nothing leaves
                     // it set for the next selection.
                     _userClicked = false;
+                    // Clearing the selection lets the next click on the same item run it again.
+                    menuControl.SelectedItem = null;
                 }
             }
         }
