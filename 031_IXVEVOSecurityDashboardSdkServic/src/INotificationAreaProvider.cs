@@ -3,7 +3,10 @@ using IXVEVO.SecurityDashboard.Sdk.Modules;
 
 namespace IXVEVO.SecurityDashboard.Sdk.Services;
 
-/// <summary>Gives the notifications that modules currently show, per module.</summary>
+/// <summary>
+/// Lets a module add, replace and remove its entries in the host's notification area, and gives the
+/// entries shown now, per module.
+/// </summary>
 public interface INotificationAreaProvider
 {
     void AddOrUpdate(SdkIdentifier sdkIdentifier, Notification notification);

@@ -14,24 +14,22 @@ namespace IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.LogCollection
 public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
 {
     private readonly IHostLogger _hostLogger;
-    private readonly ISdkDirectories _sdkDirectories;
+    private readonly string _bundleDirectory;
     private readonly string _logsDirectory;
 
     public LogCollectionMessageHandler(IHostLogger hostLogger, ISdkDirectoryResolver sdkDirectoryResolver)
     {
         _hostLogger = hostLogger;
-        _sdkDirectories = sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Symendpoint);
+        _bundleDirectory = Path.Join(sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Symendpoint).ResolveDataDirectory(Program.SdkIdentifier), "LogBundles");
         _logsDirectory = sdkDirectoryResolver.ResolveSdkDirectories(SdkRootDirectory.Host).LogsDirectory;
     }
-
-    private string BundleDirectory => Path.Join(_sdkDirectories.ResolveDataDirectory(Program.SdkIdentifier), "LogBundles");
 
     public CollectBundleResponse HandleCollectBundleRequest(CollectBundleRequest request) =>
         ResponseBuilder.Answer<CollectBundleResponse, CollectBundleResponseBody>(
             _hostLogger, request, new CollectBundleResponse(request.Metadata.CorrelationId), body =>
             {
-                Directory.CreateDirectory(BundleDirectory);
-                var bundlePath = Path.Join(BundleDirectory, $"Logs-{DateTime.UtcNow:yyyyMMddHHmmssfff}.zip");
+                Directory.CreateDirectory(_bundleDirectory);
+                var bundlePath = Path.Join(_bundleDirectory, $"Logs-{DateTime.UtcNow:yyyyMMddHHmmssfff}.zip");
 
                 using (var bundle = ZipFile.Open(bundlePath, ZipArchiveMode.Create))
                 {
@@ -55,7 +53,7 @@ public sealed class LogCollectionMessageHandler : ILogCollectionMessageHandler
                 {
                     // Only bundles that this handler collected are deleted.
                     var bundlePath = Path.GetFullPath(logBundle);
-                    if (Path.GetDirectoryName(bundlePath) != Path.GetFullPath(BundleDirectory))
+                    if (Path.GetDirectoryName(bundlePath) != Path.GetFullPath(_bundleDirectory))
                     {
                         throw new UnauthorizedAccessException($"{logBundle} is not a log bundle");
                     }
