@@ -119,6 +119,7 @@ public sealed class ModuleLoadingService : BackgroundService
                             {
                                 moduleInfo.RegisterComponents(c);
                                 elevatedModules.Add(moduleInfo);
+                                break;
                             }
                         }
                     }
@@ -129,8 +130,9 @@ public sealed class ModuleLoadingService : BackgroundService
                     });
                 });
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                _hostLogger.Error(e, "An error occurred while loading the modules of a module assembly.");
             }
         }
 

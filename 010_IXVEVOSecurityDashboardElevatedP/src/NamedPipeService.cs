@@ -94,43 +94,25 @@ public sealed class NamedPipeService : BackgroundService
         try
         {
             var registryInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.Registry", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.Registry"));
-            var registryTask = _registryMessageHandler.ReceiveMessagesAsync(registryInterface);
 
             var uefiInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.Uefi", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.Uefi"));
-            var uefiTask = _uefiMessageHandler.ReceiveMessagesAsync(uefiInterface);
 
             var privateWmiInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.Wmi.HP", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.Wmi.HP"));
-            var privateWmiTask = _privateWmiMessageHandler.ReceiveMessagesAsync(privateWmiInterface);
             
             var tpmInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.Tpm", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.Tpm"));
-            var tpmTask = _tpmMessageHandler.ReceiveMessagesAsync(tpmInterface);
             
             var taskSchedulerInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.TaskScheduler", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.TaskScheduler"));
-            var taskSchedulerTask = _taskSchedulerMessageHandler.ReceiveMessagesAsync(taskSchedulerInterface);
             
             var publicWmiInterface = await NamedPipeClient.Create("HP.SecurityDashboard.SystemInterfaces.Wmi", static () => NamedPipeClient.Connect("HP.SecurityDashboard.SystemInterfaces.Wmi"));
-            var publicWmiTask = _publicWmiMessageHandler.ReceiveMessagesAsync(publicWmiInterface);
 
             var startCmdInterface = await NamedPipeClient.Create("HP.SecurityDashboard.ModuleApi.StartCmd", static () => NamedPipeClient.Connect("HP.SecurityDashboard.ModuleApi.StartCmd"));
-            var startCmdTask = _moduleApiMessageHandler.ReceiveMessagesAsync(startCmdInterface);
 
             var logCollectionInterface = await NamedPipeClient.Create(
                 "HP.SecurityDashboard.LogCollection",
                 static () => NamedPipeClient.Connect("HP.SecurityDashboard.LogCollection"));
-            var logCollectionTask = _logCollectionMessageHandler.ReceiveMessagesAsync(logCollectionInterface);
 
-            var verificationTasks = new Task[]
-            {
-                registryTask,
-                uefiTask,
-                privateWmiTask,
-                tpmTask,
-                taskSchedulerTask,
-                publicWmiTask,
-                startCmdTask,
-                logCollectionTask
-            };
-
+            // Every server is checked before any handler reads from its pipe, so no message from a
+            // server that fails the check is handled.
             foreach (var client in new[]
             {
                 registryInterface,
@@ -145,6 +127,27 @@ public sealed class NamedPipeService : BackgroundService
             {
                 ValidateNamedPipeClient(client);
             }
+
+            var registryTask = _registryMessageHandler.ReceiveMessagesAsync(registryInterface);
+            var uefiTask = _uefiMessageHandler.ReceiveMessagesAsync(uefiInterface);
+            var privateWmiTask = _privateWmiMessageHandler.ReceiveMessagesAsync(privateWmiInterface);
+            var tpmTask = _tpmMessageHandler.ReceiveMessagesAsync(tpmInterface);
+            var taskSchedulerTask = _taskSchedulerMessageHandler.ReceiveMessagesAsync(taskSchedulerInterface);
+            var publicWmiTask = _publicWmiMessageHandler.ReceiveMessagesAsync(publicWmiInterface);
+            var startCmdTask = _moduleApiMessageHandler.ReceiveMessagesAsync(startCmdInterface);
+            var logCollectionTask = _logCollectionMessageHandler.ReceiveMessagesAsync(logCollectionInterface);
+
+            var verificationTasks = new Task[]
+            {
+                registryTask,
+                uefiTask,
+                privateWmiTask,
+                tpmTask,
+                taskSchedulerTask,
+                publicWmiTask,
+                startCmdTask,
+                logCollectionTask
+            };
 
             await Task.WhenAll(verificationTasks)
                 .ContinueWith(t =>

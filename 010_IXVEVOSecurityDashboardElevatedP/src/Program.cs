@@ -82,7 +82,9 @@ internal static class Program
         // The result is kept until the container is built, because the logger does not exist yet
         // at this point.
         var removeCurrentDirFromDllSearchOrderResult = SetDllDirectory(string.Empty);
-        var host = CreateHostBuilder(removeCurrentDirFromDllSearchOrderResult).Build();
+        // Read at once, before any other native call replaces it.
+        var dllSearchOrderError = Marshal.GetLastWin32Error();
+        var host = CreateHostBuilder(removeCurrentDirFromDllSearchOrderResult, dllSearchOrderError).Build();
 
         // Runs until the console lifetime signals shutdown, for example on Ctrl+C.
         await host.RunAsync();
@@ -94,7 +96,7 @@ internal static class Program
     /// <summary>
     /// The host as Main runs it; tests build the same container from here.
     /// </summary>
-    internal static IHostBuilder CreateHostBuilder(bool removeCurrentDirFromDllSearchOrderResult)
+    internal static IHostBuilder CreateHostBuilder(bool removeCurrentDirFromDllSearchOrderResult, int dllSearchOrderError = 0)
     {
         // Autofac replaces the default provider, so components registered here and hosted services
         // share one container.
@@ -252,7 +254,7 @@ internal static class Program
                         containerBuilder.RegisterBuildCallback(
                             x => x.Resolve<IHostLogger>().Warning(
                                 "Unable to remove the current directory from the default DLL search order: " +
-                                Marshal.GetLastWin32Error()
+                                dllSearchOrderError
                             )
                         );
                     }
