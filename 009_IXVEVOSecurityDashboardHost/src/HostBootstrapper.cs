@@ -93,7 +93,9 @@ public sealed class HostBootstrapper : BootstrapperBase
         bool result = SetDllDirectory("");
         if (result is false)
         {
-            BootstrapperLogger.Instance.Error("Unable to remove the current directory from the default DLL search order: " + Marshal.GetLastWin32Error());
+            // Read before the logger is first created, which makes native calls of its own.
+            int error = Marshal.GetLastWin32Error();
+            BootstrapperLogger.Instance.Error("Unable to remove the current directory from the default DLL search order: " + error);
         }
     }
 
@@ -193,9 +195,11 @@ public sealed class HostBootstrapper : BootstrapperBase
                         IBrowserNavigate browser = GetInstance<IBrowserNavigate>();
                         try
                         {
+                            // Built here, so that a malformed url is caught below.
+                            Uri url = new(urlValue);
                             System.Windows.Application.Current.Dispatcher.BeginInvoke(() =>
                             {
-                                browser.OpenUrl(new Uri(urlValue));
+                                browser.OpenUrl(url);
                             });
                         }
                         catch (Exception ex)
