@@ -14,7 +14,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.AgentPolicy
         {
             try
             {
-                RegistryKey? hKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AgentPolicyPath);
+                using RegistryKey? hKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(AgentPolicyPath);
 
                 // The value must be a string. A DWORD or other type reads as null, so it never
                 // matches.

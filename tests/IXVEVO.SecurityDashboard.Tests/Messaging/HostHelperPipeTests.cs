@@ -33,6 +33,8 @@ public class HostHelperPipeTests
     {
         var host = WithLogger(new ContainerBuilder().RegisterHostServiceComponents()).Build();
         var registryService = host.Resolve<IRegistryService>();
+        // The manager that serves the pipes is the one asked whether the helper is connected.
+        Assert.Same(host.Resolve<ISystemInterfaceManager>(), host.Resolve<IConnection>());
         Assert.False(host.Resolve<IConnection>().IsConnected());
 
         var helperBuilder = WithLogger(new ContainerBuilder());
