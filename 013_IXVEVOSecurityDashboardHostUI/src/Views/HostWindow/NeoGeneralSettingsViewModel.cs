@@ -56,9 +56,10 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
         protected override void OnActivate()
         {
-            // Assigns the field, not the property, so loading the stored value neither raises a
-            // change notification nor writes it back through SetUserOptIn.
+            // Assigns the field, not the property, so loading the stored value does not write it
+            // back through SetUserOptIn; the change is raised by hand so the bound checkbox shows it.
             _userOptedIn = _userOptIn.GetUserOptIn();
+            NotifyOfPropertyChange(nameof(UserOptedIn));
             // Subscribed here and removed in OnDeactivate, so each activation holds exactly one
             // handler and an inactive page gets no updates.
             _userOptIn.OnChange += UserOptInChanged;

@@ -158,9 +158,14 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 set
                 {
                     SetAndNotify(ref _actionType, value);
-                    // Only IsPlainText is re-raised. The other Is* flags do not raise change
-                    // notices when ActionType changes.
+                    // The Is* flags are derived from ActionType, so their changes are raised here.
                     NotifyOfPropertyChange(nameof(IsPlainText));
+                    NotifyOfPropertyChange(nameof(IsButton));
+                    NotifyOfPropertyChange(nameof(IsCustomView));
+                    NotifyOfPropertyChange(nameof(IsAlert));
+                    NotifyOfPropertyChange(nameof(IsOptIn));
+                    NotifyOfPropertyChange(nameof(IsOptInOrAlert));
+                    NotifyOfPropertyChange(nameof(IsMessage));
                 }
             }
 

@@ -56,8 +56,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         protected override void OnActivate()
         {
             // Reads the backing field directly so activation does not push the current value back
-            // through SetUserOptIn.
+            // through SetUserOptIn; the change is raised by hand so the bound checkbox shows it.
             _userOptedIn = _userOptIn.GetUserOptIn();
+            NotifyOfPropertyChange(nameof(UserOptedIn));
             _userOptIn.OnChange += UserOptInChanged;
             UpdateAllSections();
         }

@@ -535,6 +535,10 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 // get log bundles from modules
                 logs = await _logCollection.CollectLogBundles();
                 _logger.Debug($"{logs.Count} logs bundles collected from the modules.");
+                if (logs.Count == 0)
+                {
+                    throw new InvalidOperationException("No log bundles were collected from the modules.");
+                }
 
                 // The expectation for multiple log files is the User requested a saved report file of MyReport.zip
                 // If two modules supply zip files, then they would be MyReport (1).zip and MyReport (2).zip -
@@ -556,8 +560,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                     {
                         // Several bundles are numbered from 1, and each keeps its own extension.
                         // MyReport.zip with bundles a.zip and b.log gives MyReport (1).zip and
-                        // MyReport (2).log. With zero bundles nothing is written, and the outcome
-                        // below still reads success.
+                        // MyReport (2).log.
                         string newReportName = Path.GetFileNameWithoutExtension(reportName) + string.Format(" ({0})", count + 1) + Path.GetExtension(logs[count]);
                         // GetDirectoryName can return null, in which case only the bare file name
                         // is used.
@@ -754,8 +757,8 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 {
                     return false;
                 }
-                // Otherwise the text shows unless the parent checkbox reads false.
-                return LoggingModules.Single().IsChecked != false;
+                // Otherwise the text shows only when the parent checkbox reads false.
+                return LoggingModules.Single().IsChecked == false;
             }
         }
 

@@ -91,8 +91,8 @@ public sealed class SettingsViewModel : Screen
         // Select the selected view model on first open of the window
         ResolveSettingsItemViewModel();
 
-        // Resume selected window
-        if (_lastSelectedIndex.HasValue)
+        // Resume selected window, if the page list still holds it
+        if (_lastSelectedIndex >= 0 && _lastSelectedIndex < ActiveSettingsItems.Count)
         {
             SelectedIndex = _lastSelectedIndex.Value;
         }
@@ -144,8 +144,8 @@ public sealed class SettingsViewModel : Screen
             ActiveSettingsItems.Add(setting);
         }
 
-        // When every page is empty the count is 0, so this assignment throws ArgumentException.
-        SelectedIndex = 0;
+        // When every page is empty no page is selected, as the setter takes a negative index.
+        SelectedIndex = ActiveSettingsItems.Any() ? 0 : -1;
 
         if (ActiveSettingsItems.Any())
         {
@@ -216,7 +216,7 @@ public sealed class SettingsViewModel : Screen
 
     public async Task<bool> AllowSettingsPageExit()
     {
-        var currentPage = ActiveSettingsItems[SelectedIndex].GetSettingsViewModel();
+        var currentPage = ActiveSettingsItems.ElementAtOrDefault(SelectedIndex)?.GetSettingsViewModel();
 
         if (currentPage is not ICanConfirmExit exit || !exit.ConfirmExit()) return true;
 
