@@ -19,7 +19,8 @@ namespace IXVEVO.SureRun.Ready.Helper
                     {
                         // Only the entry's file name is kept, so archive subfolders are flattened
                         // into destDir and a later entry with the same name overwrites an earlier
-                        // one. Folder entries have an empty name and make the extraction fail.
+                        // one. Folder entries have an empty name and are skipped.
+                        if (string.IsNullOrEmpty(entry.Name)) continue;
                         var path = Path.Combine(destDir, entry.Name);
                         HpLogger.Log.Verbose($"Extracting {entry.Name} to {path}");
                         // The overwrite flag lets a rerun replace files left by an earlier

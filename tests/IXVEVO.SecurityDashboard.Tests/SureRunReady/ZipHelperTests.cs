@@ -36,13 +36,13 @@ public class ZipHelperTests : IDisposable
     }
 
     [Fact]
-    public void ExtractZip_FolderEntry_FailsAndKeepsEarlierFiles()
+    public void ExtractZip_FolderEntry_IsSkipped()
     {
-        var zip = MakeZip(("a.txt", "a"), ("sub/", null));
+        var zip = MakeZip(("a.txt", "a"), ("sub/", null), ("sub/b.txt", "b"));
         var dest = Directory.CreateDirectory(Path.Combine(_dir, "out")).FullName;
 
-        Assert.False(ZipHelper.ExtractZip(dest, zip));
-        Assert.True(File.Exists(Path.Combine(dest, "a.txt")));
+        Assert.True(ZipHelper.ExtractZip(dest, zip));
+        Assert.Equal(new[] { "a.txt", "b.txt" }, Directory.GetFiles(dest).Select(Path.GetFileName).Order());
     }
 
     private string MakeZip(params (string Name, string? Text)[] entries)
