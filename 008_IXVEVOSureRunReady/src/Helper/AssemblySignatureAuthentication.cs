@@ -147,9 +147,9 @@ namespace IXVEVO.SureRun.Ready.Helper
                         algorithm = oid.FriendlyName;
                     }
                 }
-                // A zero cbStruct means the provider holds no certificate for this signer, and
-                // null is returned.
-                CAPI.CRYPT_PROVIDER_CERT pCert = (CAPI.CRYPT_PROVIDER_CERT)Marshal.PtrToStructure(CAPI.WTHelperGetProvCertFromChain(chainPtr, idxSigner), typeof(CAPI.CRYPT_PROVIDER_CERT));
+                // Index 0 of the signer's chain is the signer's own certificate. A zero cbStruct
+                // means the provider holds no certificate for this signer, and null is returned.
+                CAPI.CRYPT_PROVIDER_CERT pCert = (CAPI.CRYPT_PROVIDER_CERT)Marshal.PtrToStructure(CAPI.WTHelperGetProvCertFromChain(chainPtr, 0), typeof(CAPI.CRYPT_PROVIDER_CERT));
                 if (pCert.cbStruct > 0)
                 {
                     certificate = new X509Certificate2(pCert.pCert);
@@ -406,7 +406,9 @@ namespace IXVEVO.SureRun.Ready.Helper
                                         finally
                                         {
                                             // Closes the state created by this pass's verify call,
-                                            // even when the pass failed.
+                                            // even when the pass failed, so its handle is read back
+                                            // here as well.
+                                            data = (CAPI.WINTRUST_DATA)Marshal.PtrToStructure(ptrData, typeof(CAPI.WINTRUST_DATA));
                                             data.dwStateAction = WTD_STATEACTION_CLOSE;
                                             Marshal.StructureToPtr(data, ptrData, true);
                                             CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
@@ -510,8 +512,10 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                                 }
                                                                 else
                                                                 {
+                                                                    // In lookup mode the publisher is the catalog
+                                                                    // file's own signer, read the same way.
                                                                     Logging.HpLogger.Log.Verbose("The file is signed by the catalog");
-                                                                    returnValue = true;
+                                                                    returnValue = !getPublisher || Validate(catalogInfo.wszCatalogFile, out publisher, true, oPublisher);
                                                                 }
                                                             }
                                                             else
@@ -523,10 +527,16 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                         }
                                                         finally
                                                         {
-                                                            // Call WinVerifyTrust to close and free the state data.
-                                                            data.dwStateAction = WTD_STATEACTION_CLOSE;
-                                                            Marshal.StructureToPtr(data, ptrData, true);
-                                                            lStatus = CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
+                                                            // Call WinVerifyTrust to close and free the state data
+                                                            // that the catalog verify call stored.
+                                                            catalogData = (CAPI.WINTRUST_DATA)Marshal.PtrToStructure(ptrDataData, typeof(CAPI.WINTRUST_DATA));
+                                                            catalogData.dwStateAction = WTD_STATEACTION_CLOSE;
+                                                            Marshal.StructureToPtr(catalogData, ptrDataData, true);
+                                                            lStatus = CAPI.WinVerifyTrust(IntPtr.Zero, ptrGuidAction, ptrDataData);
+
+                                                            Marshal.FreeHGlobal(catInfo.pcwszCatalogFilePath);
+                                                            Marshal.FreeHGlobal(catInfo.pcwszMemberFilePath);
+                                                            Marshal.FreeHGlobal(catInfo.pcwszMemberTag);
 
                                                             // Each buffer is zeroed after it is freed so that
                                                             // the outer finally block does not free it a second
