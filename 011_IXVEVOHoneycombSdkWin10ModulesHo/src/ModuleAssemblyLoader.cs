@@ -20,7 +20,7 @@ public class ModuleAssemblyLoader : IModuleAssemblyLoader
     private readonly HashSet<Assembly> _loadedAssemblies = [];
     private readonly HashSet<IModuleAssembly> _loadedModuleAssemblies = [];
     /// <summary>
-    /// Keyed by module assembly path, so adding the same path twice throws at the final Add; the
+    /// Keyed by module assembly path, so a path already loaded is skipped when it is met again; the
     /// load context is kept here so it stays reachable while its modules are in use.
     /// </summary>
     private readonly Dictionary<String, (ModuleAssemblyLoadContext, IReadOnlyCollection<IModuleInfo>)> _loadedModuleInfosByPath = [];
@@ -68,6 +68,12 @@ public class ModuleAssemblyLoader : IModuleAssemblyLoader
         {
             foreach (String moduleAssemblyPath in moduleAssemblySearchResults.ModuleAssemblyPaths)
             {
+                // The same path can come from two search results or from an earlier call.
+                if (_loadedModuleInfosByPath.ContainsKey(moduleAssemblyPath))
+                {
+                    continue;
+                }
+
                 // The checks run in a fixed order (signature, organization, public key), and any
                 // failure skips the file before it is loaded, so no code from a rejected file is
                 // run.

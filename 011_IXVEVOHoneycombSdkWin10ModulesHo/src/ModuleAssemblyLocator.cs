@@ -50,11 +50,11 @@ public sealed class ModuleAssemblyLocator : IModuleAssemblyLocator
             }
 
             // Only files ending in .honeycomb.dll count as module assemblies; subfolders are
-            // searched too.
+            // searched too, except those the process may not read.
             const String searchPattern = "*.honeycomb.dll";
             _hostLogger.Verbose("Recursively searching {SearchDirectory} for module assemblies with the search pattern {SearchPattern}", searchDirectory, searchPattern);
 
-            ImmutableArray<String> moduleAssemblyPaths = Directory.GetFiles(searchDirectory, searchPattern, SearchOption.AllDirectories)
+            ImmutableArray<String> moduleAssemblyPaths = Directory.GetFiles(searchDirectory, searchPattern, new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 })
                                                                   .Where(PathIsNotDisallowedReparseTag)
                                                                   .ToImmutableArray();
 

@@ -39,6 +39,16 @@ public class ModuleLoadingTests
 
         Assert.Equal(2, loader.LoadedModuleAssemblies.Count);
         Assert.Equal("Test Module", Assert.Single(loader.LoadedModuleInfos).SdkIdentifier.Description);
+
+        // A second call, whose two search results both hold the first copy, loads nothing more.
+        var overlapping = scope.Resolve<IModuleAssemblyLocator>().FindModuleAssemblyPaths(
+            [new ModuleAssemblySearchParameters(ModuleAssemblyRootSearchDirectory.ApplicationDirectory, relative),
+             new ModuleAssemblySearchParameters(ModuleAssemblyRootSearchDirectory.ApplicationDirectory, Path.Join(relative, "a"))]).ToList();
+        loader.LoadModuleAssemblies(scope, overlapping, false, false, false, true, false, []);
+
+        Assert.Equal(2, loader.LoadedModuleAssemblies.Count);
+        Assert.Equal(2, loader.LoadedAssemblies.Count);
+        Assert.Single(loader.LoadedModuleInfos);
         Directory.Delete(Path.Join(appDirectory, relative), true);
     }
 }
