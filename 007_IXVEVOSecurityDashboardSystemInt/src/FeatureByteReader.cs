@@ -16,10 +16,11 @@ public sealed class FeatureByteReader : IFeatureByteReader
         var query = new ObjectQuery("SELECT * FROM HP_BIOSSetting WHERE Name LIKE '%Feature Byte%'");
 
         using var multipleObject = new ManagementObjectSearcher(scope, query);
+        using var results = multipleObject.Get();
 
-        foreach (var o in multipleObject.Get())
+        foreach (var o in results)
         {
-            var managementObject = (ManagementObject) o;
+            using var managementObject = (ManagementObject) o;
 
             // The query uses LIKE, and this check filters the results again with an ordinal,
             // case-sensitive match.

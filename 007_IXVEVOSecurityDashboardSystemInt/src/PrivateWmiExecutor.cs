@@ -16,28 +16,34 @@ public sealed class PrivateWmiExecutor : IWmiExecutor
         ManagementObject? management = null;
 
         using (var managementClass = new ManagementClass(Namespace, ClassName, ObjectGetOptionsHelper.Empty))
+        using (var instances = managementClass.GetInstances())
         {
-            // Only the last instance enumerated is kept.
-            foreach (var managementObject in managementClass.GetInstances().Cast<ManagementObject>())
+            // Only the last instance enumerated is kept; the ones before it are disposed.
+            foreach (var managementObject in instances.Cast<ManagementObject>())
+            {
+                management?.Dispose();
                 management = managementObject;
+            }
         }
         
-        var inParameters = management!.GetMethodParameters(dataIn.GetMethod());
-        var input = WmiHelper.CreateInput(dataIn);
-        
-        inParameters["InData"] = input;
-        
-        var result = management.InvokeMethod(dataIn.GetMethod(), inParameters, InvokeMethodOptionsHelper.Empty);
-        
-        // The output is read before result is disposed, because it comes from result's embedded
-        // OutData object.
-        var output = WmiHelper.CreateOutput((ManagementBaseObject) result["OutData"]);
-        
-        result?.Dispose();
-        input.Dispose();
-        inParameters?.Dispose();
-        management.Dispose();
-        
-        return output;
+        try
+        {
+            using var inParameters = management!.GetMethodParameters(dataIn.GetMethod());
+            using var input = WmiHelper.CreateInput(dataIn);
+            
+            inParameters["InData"] = input;
+            
+            using var result = management.InvokeMethod(dataIn.GetMethod(), inParameters, InvokeMethodOptionsHelper.Empty);
+            
+            // The output is read before result is disposed, because it comes from result's embedded
+            // OutData object.
+            var output = WmiHelper.CreateOutput((ManagementBaseObject) result["OutData"]);
+            
+            return output;
+        }
+        finally
+        {
+            management?.Dispose();
+        }
     }
 }

@@ -9,7 +9,7 @@ public static class WmiHelper
 
     public static ManagementObject CreateInput(DataIn dataIn)
     {
-        var managementClass = new ManagementClass(Namespace, ClassName, ObjectGetOptionsHelper.Empty);
+        using var managementClass = new ManagementClass(Namespace, ClassName, ObjectGetOptionsHelper.Empty);
         var managementObject = managementClass.CreateInstance();
         
         // GetMethod is a method, not a property, so the method name is never written into the
