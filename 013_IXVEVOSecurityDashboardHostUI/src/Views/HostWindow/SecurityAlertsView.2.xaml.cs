@@ -164,7 +164,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 ? _alertResolver.GetAllAlerts()
                 : new Dictionary<SdkIdentifier, IEnumerable<IAlert>> { [sdkIdentifier] = _alertResolver.GetAlerts(sdkIdentifier) };
 
-            var selectedAlertDeleted = false;
+            // Set when the selected alert is still present; a reload of one module leaves the
+            // alerts of every other module in place, so their selected alert counts as present.
+            var selectedAlertDeleted = sdkIdentifier != null && SelectedAlert != null && SelectedAlert.ModuleId.Id != sdkIdentifier.Id;
             foreach (var (key, alerts) in moduleAlerts)
             {
                 // The selected alert is matched by module and timestamp, so an alert with the same

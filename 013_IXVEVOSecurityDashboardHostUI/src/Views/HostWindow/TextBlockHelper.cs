@@ -256,11 +256,20 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 if (e.NewValue is string formattedText)
                 {
                     textBlock.Inlines.Clear();
-                    // The inlines are built once, when this property changes. HyperlinkUri must
-                    // already be set on the same TextBlock, because its value is read at that
-                    // moment.
+                    // The inlines are built when this property or HyperlinkUri changes, with the
+                    // HyperlinkUri of the same TextBlock at that moment.
                     textBlock.Inlines.Add(HyperlinkTraverse(textBlock, formattedText));
                 }
+            }
+        }
+
+        private static void HyperlinkUriChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            // Links built before the address was set, or with an older one, are rebuilt with it.
+            if (sender is TextBlock textBlock && !string.IsNullOrEmpty(GetHyperlinkText(textBlock)))
+            {
+                textBlock.Inlines.Clear();
+                textBlock.Inlines.Add(HyperlinkTraverse(textBlock, GetHyperlinkText(textBlock)));
             }
         }
         
@@ -281,8 +290,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                     if (token == HyperlinkToken)
                     {
                         // Every link in the text uses the single HyperlinkUri of this TextBlock. A
-                        // null URI makes the Uri constructor throw, and so does a relative one.
-                        var hyperlink = new Hyperlink(HyperlinkTraverse(tb, nextString)) { NavigateUri = new System.Uri(GetHyperlinkUri(tb)) };
+                        // null URI leaves the link without an address until HyperlinkUri is set; a
+                        // relative one makes the Uri constructor throw.
+                        var hyperlink = new Hyperlink(HyperlinkTraverse(tb, nextString)) { NavigateUri = GetHyperlinkUri(tb) is string uri ? new System.Uri(uri) : null };
                         hyperlink.RequestNavigate += RequestNavigate;
                         return hyperlink;
                     }
@@ -314,7 +324,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         /// Setting "" again does not rebuild the text.
         /// </summary>
         public static readonly DependencyProperty FormattedTextProperty        = DependencyProperty.RegisterAttached("FormattedText", typeof(string), typeof(TextBlockHelper), new UIPropertyMetadata("", FormattedTextChanged));
-        public static readonly DependencyProperty HyperlinkUriProperty         = DependencyProperty.RegisterAttached("HyperlinkUri", typeof(string), typeof(TextBlockHelper));
+        public static readonly DependencyProperty HyperlinkUriProperty         = DependencyProperty.RegisterAttached("HyperlinkUri", typeof(string), typeof(TextBlockHelper), new UIPropertyMetadata(null, HyperlinkUriChanged));
         public static readonly DependencyProperty HyperlinkTextProperty        = DependencyProperty.RegisterAttached("HyperlinkText", typeof(string), typeof(TextBlockHelper), new UIPropertyMetadata("", HyperlinkTextChanged));
     }
 }
