@@ -231,7 +231,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
 
         /// <summary>
         /// An unrecognised health value leaves the current icon unchanged. Each call creates a new
-        /// Icon, and the icon it replaces is not disposed here.
+        /// Icon and disposes the icon it replaces.
         /// </summary>
         private void UpdateIcon(ApplicationHealth currentAppStatus)
         {
@@ -264,7 +264,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
             if (myStream.Equals(Stream.Null))
                 return;
 
-            _notifyIcon!.Icon = new Icon(myStream);
+            var previousIcon = _notifyIcon!.Icon;
+            _notifyIcon.Icon = new Icon(myStream);
+            previousIcon?.Dispose();
             // The Icon has already read the stream, so the resource stream can be closed here.
             myStream.Dispose();
         }
@@ -456,12 +458,13 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
             // straight to EndDispose.
             if (_state.BeginDispose() < State.Disposing)
             {
+                // The subscriptions end first, so no message or theme change reaches the icon
+                // once it is freed.
+                _messageQueueSubscriber!.Dispose();
+                SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
                 _hostLogger.Information("Hide Tray Icon");
                 _notifyIcon!.Visible = false;
                 _notifyIcon.Dispose();
-                // The subscriber is disposed last, so a message arriving during teardown can still
-                // reach an icon that has been hidden but not yet freed.
-                _messageQueueSubscriber!.Dispose();
             }
 
             _state.EndDispose();

@@ -56,12 +56,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
                     break;
 
                 case Key.PageDown:
-                case Key.U:
+                case Key.D:
                     ScrollBar.PageDownCommand.Execute(null, ScollItem as IInputElement);
                     break;
 
                 case Key.PageUp:
-                case Key.D:
+                case Key.U:
                     ScrollBar.PageUpCommand.Execute(null, ScollItem as IInputElement);
                     break;
             }

@@ -275,6 +275,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
             if (string.IsNullOrEmpty(errorMessage))
             {
                 Validation.ClearInvalid(bindingExpression);
+                AutomationProperties.SetItemStatus(box, string.Empty);
             }
             else
             {
@@ -283,7 +284,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
                     ErrorContent = errorMessage
                 };
                 Validation.MarkInvalid(bindingExpression, validationError);
-                AutomationProperties.SetItemStatus(EnterPinBox, errorMessage);
+                AutomationProperties.SetItemStatus(box, errorMessage);
             }
         }
     }

@@ -25,7 +25,13 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         public int TotalAlerts
         {
             get => _totalAlerts;
-            set => SetAndNotify(ref _totalAlerts, value);
+            set
+            {
+                if (SetAndNotify(ref _totalAlerts, value))
+                {
+                    NotifyOfPropertyChange(nameof(AccessibleName));
+                }
+            }
         }
 
         /// <summary>

@@ -84,6 +84,11 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 // created from it reads from the stream.
                 var iconStream = new MemoryStream();
                 bitmap?.Save(iconStream, ImageFormat.Png);
+                // A bitmap made here from an Icon is released; one the alert supplied stays its own.
+                if (source is Icon)
+                {
+                    bitmap?.Dispose();
+                }
                 return BitmapFrame.Create(iconStream);
             }
             catch

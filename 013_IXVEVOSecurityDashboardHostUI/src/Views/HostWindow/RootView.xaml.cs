@@ -228,6 +228,13 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             }
         }
 
+        private void OptionsListView_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            // The click's selection has been handled by now, so a click that selected nothing
+            // leaves no flag for a later selection made in code or by keyboard.
+            _userClicked = false;
+        }
+
         private void OptionsListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (_userClicked && sender is HamburgerMenuListBox menuControl && menuControl.Name == "OptionsListView")
@@ -235,8 +242,8 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 if (menuControl.SelectedItem is OptionsMenuItem selectedOptionItem)
                 {
                     selectedOptionItem.OptionsCommand.Execute(null);
-                    // It is cleared only after a command ran. A click that selects nothing leaves
-                    // it set for the next selection.
+                    // It is cleared after a command ran, and on mouse up when the click selected
+                    // nothing.
                     _userClicked = false;
                     // Clearing the selection lets the next click on the same item run it again.
                     menuControl.SelectedItem = null;

@@ -70,8 +70,6 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             Message = string.Empty;
             Status = string.Empty;
 
-            Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
-
             // Fills the card now so it shows the module's state before any health message arrives.
             UpdateCard();
         }
@@ -99,12 +97,16 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             // health updates are only handled while the card is active.
             _messageQueueSubscriber = new MessageQueueSubscriber(_messageQueue)
                .Subscribe<ModuleHealthMessage>(ModuleHealthMessage.MessageTypeId, HandleModuleHealthMessage);
+            // Theme changes follow the same lifecycle, so a dropped card is not kept alive by the
+            // static SystemEvents.
+            Microsoft.Win32.SystemEvents.UserPreferenceChanged += SystemEvents_UserPreferenceChanged;
         }
 
         protected override void OnDeactivate()
         {
             base.OnDeactivate();
             _messageQueueSubscriber?.Dispose();
+            Microsoft.Win32.SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
         }
 
         protected override void OnClose()
