@@ -109,11 +109,11 @@ namespace SecurityUpdateStatus
 
             // Both state blobs are keyed by the same channel number. Packages and products come
             // from the first, uninstallations from the second.
-            var channelState = Reg.ReadJson("Components\\Agent\\Channel", channel.ToString());
-            var channelState2 = Reg.ReadJson("Components\\Agent\\ChannelState", channel.ToString());
+            var channelInfo = Reg.ReadJson("Components\\Agent\\Channel", channel.ToString());
+            var channelState = Reg.ReadJson("Components\\Agent\\ChannelState", channel.ToString());
 
             var packages = new List<PackageModel>();
-            foreach (var packageObj in Value.AsList(Value.Get(channelState, "packages_all")))
+            foreach (var packageObj in Value.AsList(Value.Get(channelInfo, "packages_all")))
             {
                 var package = new PackageModel(Value.AsDict(packageObj));
                 // DisplayOrder 0 is the hidden group, so such packages never reach the list.
@@ -127,9 +127,9 @@ namespace SecurityUpdateStatus
             packages.Sort();
 
             var uninstallations = new List<UninstallationModel>();
-            var _uninstallations = Value.AsList(Value.Get(channelState2, "uninstallations"));
-            var products = Value.AsDict(Value.Get(channelState, "products"));
-            foreach (var uninstallationObj in _uninstallations)
+            var uninstallationList = Value.AsList(Value.Get(channelState, "uninstallations"));
+            var products = Value.AsDict(Value.Get(channelInfo, "products"));
+            foreach (var uninstallationObj in uninstallationList)
             {
                 var uninstallation = new UninstallationModel(Value.AsDict(uninstallationObj), products);
                 uninstallations.Add(uninstallation);
@@ -137,7 +137,7 @@ namespace SecurityUpdateStatus
 
             // HaveOperations is computed and has no setter, so its change must be detected by
             // hand. This snapshot has to be taken before the Update calls.
-            bool onStart = HaveOperations;
+            bool hadOperations = HaveOperations;
 
             // We don't provide an IsSameItem delegate here,
             // because we know PackageModels have an UpgradeCode,
@@ -147,7 +147,7 @@ namespace SecurityUpdateStatus
             // in.
             Uninstallations.Update(uninstallations);
 
-            if (HaveOperations != onStart)
+            if (HaveOperations != hadOperations)
             {
                 this.InvokeChanged("HaveOperations");
             }
@@ -156,7 +156,7 @@ namespace SecurityUpdateStatus
             // non-zero DisplayOrder packages.
             bool haveInstalled = false;
             bool haveFailed = false;
-            bool haveInstalling = false;
+            bool haveRetryingInstall = false;
             foreach (var package in Packages)
             {
                 if (package.Status == PackageStatus.Installed)
@@ -171,7 +171,7 @@ namespace SecurityUpdateStatus
                 // attempt still shows as progress.
                 if (package.Status == PackageStatus.Installing && package.Tries > 0)
                 {
-                    haveInstalling = true;
+                    haveRetryingInstall = true;
                 }
             }
 
@@ -316,7 +316,7 @@ namespace SecurityUpdateStatus
             else if (channelStatus == ChannelStatus.InstallingPackages)
             {
                 // Set by the Tries > 0 test above, meaning the current package is being retried.
-                if (haveInstalling)
+                if (haveRetryingInstall)
                 {
                     this.MajorStatus = MajorStatus.Sadness;
                     this.MinorStatus = MinorStatus.SadnessCurrentPackage;
