@@ -15,7 +15,7 @@ namespace SecurityUpdateStatus
         public PackageModel(Dictionary<string, object> package)
         {
             var release = Value.AsDict(Value.Get(package, "release"));
-            var paramz = Value.AsDict(Value.Get(package, "params"));
+            var packageParams = Value.AsDict(Value.Get(package, "params"));
             var progress = Value.AsDict(Value.Get(package, "progress"));
             var installLog = Value.AsDict(Value.Get(package, "outcome"));
 
@@ -31,7 +31,7 @@ namespace SecurityUpdateStatus
             // Chunk is the progress count and Chunks the total from params. When absent they read
             // through Value.As*, not the field defaults.
             this.Chunk = Value.AsLong(Value.Get(progress, "chunks"));
-            this.Chunks = Value.AsLong(Value.Get(paramz, "chunks"));
+            this.Chunks = Value.AsLong(Value.Get(packageParams, "chunks"));
             this.Error = (PackageError)Value.AsLong(Value.Get(installLog, "error"));
             this.Eligibility = (PackageEligibility)Value.AsLong(Value.Get(package, "eligibility"));
             this.QueuePriority = Value.AsLong(Value.Get(package, "queue_priority"));

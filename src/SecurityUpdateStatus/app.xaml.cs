@@ -17,8 +17,8 @@ namespace SecurityUpdateStatus
 				return;
 			}
 
-			var wMain = new MainWindow();
-			wMain.Show();
+			var mainWindow = new MainWindow();
+			mainWindow.Show();
 		}
 	}
 }

@@ -102,11 +102,11 @@ namespace SecurityUpdateStatus
 
 		protected void SetWindowStyle()
 		{
-			var h_window = new WindowInteropHelper(Window.GetWindow(this)).Handle;
+			var windowHandle = new WindowInteropHelper(Window.GetWindow(this)).Handle;
 			var attribute = DWMWINDOWATTRIBUTE.DWMWA_WINDOW_CORNER_PREFERENCE;
 			var preference = DWM_WINDOW_CORNER_PREFERENCE.DWMWCP_ROUND;
 			// sizeof(UInt32) matches the uint storage of the corner preference enum.
-			DwmSetWindowAttribute(h_window, attribute, ref preference, sizeof(UInt32));
+			DwmSetWindowAttribute(windowHandle, attribute, ref preference, sizeof(UInt32));
 		}
 	}
 }
