@@ -21,7 +21,7 @@ namespace SecurityUpdateStatus
 			{
 				// With no timeout and executeOnlyOnce false, the callback runs on a pool thread at
 				// every signal, so it needs the dispatcher.
-				ThreadPool.RegisterWaitForSingleObject(Event, EventReceived, null, -1, false);
+				ThreadPool.RegisterWaitForSingleObject(Event, EventReceived, null, Timeout.Infinite, false);
 			}
 			else
 			{
