@@ -75,9 +75,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services
         {
             if (IsModuleInactive(sdkIdentifier, out IModule? module) || module == null) return;
 
-            if (module is IStatusModule status && status.Status != statusText)
+            if (module is IStatusModule statusModule && statusModule.Status != statusText)
             {
-                status.Status = statusText;
+                statusModule.Status = statusText;
                 _messageQueue.Publish(new ModuleHealthMessage(sdkIdentifier));
             }
         }
@@ -93,15 +93,15 @@ namespace IXVEVO.SecurityDashboard.Host.Services
         {
             if (IsModuleInactive(sdkIdentifier, out IModule? module) || module == null) return;
 
-            if (module is IStatusModule status)
+            if (module is IStatusModule statusModule)
             {
                 // The three fields are compared and written as one set. A change to any one of
                 // them publishes a single message, not one message per field.
-                if (status.Message != message || status.HelpInfo != helpInfo || status.ShowColorBar != showColorBar)
+                if (statusModule.Message != message || statusModule.HelpInfo != helpInfo || statusModule.ShowColorBar != showColorBar)
                 {
-                    status.Message = message;
-                    status.HelpInfo = helpInfo;
-                    status.ShowColorBar = showColorBar;
+                    statusModule.Message = message;
+                    statusModule.HelpInfo = helpInfo;
+                    statusModule.ShowColorBar = showColorBar;
 
                     _messageQueue.Publish(new ModuleHealthMessage(sdkIdentifier));
                 }
@@ -122,9 +122,9 @@ namespace IXVEVO.SecurityDashboard.Host.Services
             foreach (IStatusModule module in _moduleLoader.GetLoadedModules().OfType<IStatusModule>())
             {
                 // A module that has a state is only included while it is active.
-                if (module is IStateModule moduleState)
+                if (module is IStateModule stateModule)
                 {
-                    if (moduleState.State == ModuleState.Active)
+                    if (stateModule.State == ModuleState.Active)
                     {
                         // Add throws on a duplicate identifier, so the loader is assumed to hold
                         // each identifier at most once.
