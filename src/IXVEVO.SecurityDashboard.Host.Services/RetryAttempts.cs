@@ -8,7 +8,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
     /// </summary>
     internal sealed class RetryAttempts
     {
-        private const uint MaxAttempts = 16;
+        private const uint ScaleStopsAtAttempt = 16;
 
         private readonly TimeSpan _delay;
         private readonly TimeSpan _maxDelay;
@@ -25,7 +25,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services
 
             // Scale doubles only through attempt 15, stopping at 32768, so the shift can never
             // overflow a uint and later waits stay level.
-            if (_attempt < MaxAttempts) _scale <<= 1;
+            if (_attempt < ScaleStopsAtAttempt) _scale <<= 1;
 
             // Grows as delay*(2^n-1)/2, capped at maxDelay. With 100 ms: 50, 150, 350, 750 ms.
             CurrentWait = TimeSpan.FromMilliseconds(
