@@ -82,8 +82,7 @@ namespace IXVEVO.SecurityDashboard.Host.Services.Blackjack
 
 			try
 			{
-				var lastBoot = await _publicWmiService.GetLastBoot().ConfigureAwait(false);
-				_lastBoot = lastBoot;
+				_lastBoot = await _publicWmiService.GetLastBoot().ConfigureAwait(false);
 			}
 			catch (WmiServiceException)
 			{

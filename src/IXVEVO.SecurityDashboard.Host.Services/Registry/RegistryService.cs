@@ -14,12 +14,12 @@ using IXVEVO.SecurityDashboard.Sdk.Services.Types.Registry;
 public class RegistryService : IRegistryService
 {
     private readonly IHostLogger _hostLogger;
-    private readonly Honeycomb.Sdk.Win10.Services.GuidFactory.IGuidFactory _guidFactory;
+    private readonly IGuidFactory _guidFactory;
     private readonly ISystemInterfaceManager _systemInterfaceManager;
 
     public RegistryService(
         IHostLogger hostLogger,
-        Honeycomb.Sdk.Win10.Services.GuidFactory.IGuidFactory guidFactory,
+        IGuidFactory guidFactory,
         ISystemInterfaceManager systemInterfaceManager)
     {
         _hostLogger = hostLogger;
