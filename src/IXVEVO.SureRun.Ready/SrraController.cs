@@ -237,8 +237,8 @@ namespace IXVEVO.SureRun.Ready
         /// </summary>
         private Permissions LastPayloadToPermissions()
         {
-            string[] ar = _lastPayloadReceived.Split(':');
-            return new Permissions(){ Stop = bool.Parse(ar[0]), Uninstall = bool.Parse(ar[1])}; 
+            string[] fields = _lastPayloadReceived.Split(':');
+            return new Permissions(){ Stop = bool.Parse(fields[0]), Uninstall = bool.Parse(fields[1])}; 
         }
 
         private void OnDisconnected()
@@ -685,9 +685,9 @@ namespace IXVEVO.SureRun.Ready
         {
             if(reverseBytes)
             {
-                byte[] arr = Convert.FromBase64String(installStrBase64);
-                Array.Reverse(arr);
-                installStrBase64 = Convert.ToBase64String(arr);
+                byte[] decodedBytes = Convert.FromBase64String(installStrBase64);
+                Array.Reverse(decodedBytes);
+                installStrBase64 = Convert.ToBase64String(decodedBytes);
             }
 
             byte[] bytes = new byte[installStrBase64.Length * sizeof(char)];
@@ -876,10 +876,10 @@ namespace IXVEVO.SureRun.Ready
 
                     SendMessage(CommandsKind.GetAppStorageInfo, "");
                     
-                    var ar = _lastPayloadReceived.Split(':');                            
+                    var fields = _lastPayloadReceived.Split(':');                            
 
-                    localAppStorageInfo.AvailableBytes = uint.Parse(ar[0]);
-                    localAppStorageInfo.TotalBytes = uint.Parse(ar[1]);
+                    localAppStorageInfo.AvailableBytes = uint.Parse(fields[0]);
+                    localAppStorageInfo.TotalBytes = uint.Parse(fields[1]);
                     
                     HpLogger.Log.TraceOut();
                 }, 
@@ -919,8 +919,8 @@ namespace IXVEVO.SureRun.Ready
 
                     SendMessage(CommandsKind.GetData, "");
 
-                    var ar = _lastPayloadReceived.Split(',');
-                    localBuffer = ar
+                    var fields = _lastPayloadReceived.Split(',');
+                    localBuffer = fields
                         .Select(s => Byte.Parse(s))
                         .ToArray();
                     
