@@ -9,7 +9,7 @@ namespace IXVEVO.SureRun.Ready.Helper
     {
         public static bool ExtractZip(string destDir, string zipPath)
         {
-            var sucessfulFlag = false;
+            var successful = false;
 
             try
             {
@@ -30,14 +30,14 @@ namespace IXVEVO.SureRun.Ready.Helper
                 }
                 // Reached only if every entry extracted. A failure partway leaves the earlier
                 // files on disk but still returns false.
-                sucessfulFlag = true;
+                successful = true;
             }
             catch (Exception e)
             {
                 HpLogger.Log.Exception(e, "HEP Exception");
             }
 
-            return sucessfulFlag;
+            return successful;
         }
 
         public static byte[] Compress(this byte[] data)
