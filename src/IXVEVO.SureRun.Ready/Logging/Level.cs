@@ -17,5 +17,5 @@ namespace IXVEVO.SureRun.Ready.Logging
         FailureAudit = 8,
         Never = 99,
         Critical = 100
-    } ;
+    }
 }
