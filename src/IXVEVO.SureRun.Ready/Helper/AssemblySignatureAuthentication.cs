@@ -34,7 +34,7 @@ namespace IXVEVO.SureRun.Ready.Helper
         /// A handle value of -1 tells WinVerifyTrust that there is no interactive user, so it shows
         /// no UI.
         /// </summary>
-        private readonly IntPtr hWind = new IntPtr(-1);
+        private readonly IntPtr hWnd = new IntPtr(-1);
         private readonly Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("{00AAC56B-CD44-11d0-8CC2-00C04FC295EE}");
         private Guid DRIVER_ACTION_VERIFY = new Guid("{F750E6C3-38EE-11D1-85E5-00C04FC295EE}");
 
@@ -56,22 +56,20 @@ namespace IXVEVO.SureRun.Ready.Helper
         /// </summary>
         private IntPtr PtrFilePath(string filename)
         {
-            Guid guidAction = new Guid("{00AAC56B-CD44-11d0-8CC2-00C04FC295EE}");
-            guidAction.ToByteArray();
             return Marshal.StringToHGlobalAuto(filename);
         }
 
         /// <summary>
         /// With hFile left zero, WinTrust opens the file by the path in pcwszFilePath.
         /// </summary>
-        private CAPI.WINTRUST_FILE_INFO FileINFO(IntPtr ptrFilePath)
+        private CAPI.WINTRUST_FILE_INFO WinTrustFileInfo(IntPtr ptrFilePath)
         {
-            CAPI.WINTRUST_FILE_INFO fileINFO = new CAPI.WINTRUST_FILE_INFO();
-            fileINFO.cbStruct = Marshal.SizeOf(typeof(CAPI.WINTRUST_FILE_INFO));
-            fileINFO.pcwszFilePath = ptrFilePath;
-            fileINFO.hFile = IntPtr.Zero;
-            fileINFO.pgKnownSubject = IntPtr.Zero;
-            return fileINFO;
+            CAPI.WINTRUST_FILE_INFO fileInfo = new CAPI.WINTRUST_FILE_INFO();
+            fileInfo.cbStruct = Marshal.SizeOf(typeof(CAPI.WINTRUST_FILE_INFO));
+            fileInfo.pcwszFilePath = ptrFilePath;
+            fileInfo.hFile = IntPtr.Zero;
+            fileInfo.pgKnownSubject = IntPtr.Zero;
+            return fileInfo;
         }
 
         /// <summary>
@@ -127,7 +125,7 @@ namespace IXVEVO.SureRun.Ready.Helper
         /// no hash algorithm OID or the provider certificate structure is empty. The algorithm is
         /// set to the OID's friendly name only when the OID resolves.
         /// </summary>
-        private X509Certificate2 GetSignaturesFromAssembly(IntPtr ptrProvData, Int32 idxSigner, ref string algorithm)
+        private X509Certificate2 GetSignerCertificate(IntPtr ptrProvData, Int32 idxSigner, ref string algorithm)
         {
             X509Certificate2 certificate = null;
 
@@ -138,10 +136,10 @@ namespace IXVEVO.SureRun.Ready.Helper
             // incoming value.
             if (signerInfo.HashAlgorithm.pszObjId != IntPtr.Zero)
             {
-                var bStringToAlgorithm = Marshal.PtrToStringAnsi(signerInfo.HashAlgorithm.pszObjId);
-                if (bStringToAlgorithm != null)
+                var algorithmOid = Marshal.PtrToStringAnsi(signerInfo.HashAlgorithm.pszObjId);
+                if (algorithmOid != null)
                 {
-                    Oid oid = Oid.FromOidValue(bStringToAlgorithm, OidGroup.All);
+                    Oid oid = Oid.FromOidValue(algorithmOid, OidGroup.All);
                     if (oid != null)
                     {
                         algorithm = oid.FriendlyName;
@@ -149,10 +147,10 @@ namespace IXVEVO.SureRun.Ready.Helper
                 }
                 // Index 0 of the signer's chain is the signer's own certificate. A zero cbStruct
                 // means the provider holds no certificate for this signer, and null is returned.
-                CAPI.CRYPT_PROVIDER_CERT pCert = (CAPI.CRYPT_PROVIDER_CERT)Marshal.PtrToStructure(CAPI.WTHelperGetProvCertFromChain(chainPtr, 0), typeof(CAPI.CRYPT_PROVIDER_CERT));
-                if (pCert.cbStruct > 0)
+                CAPI.CRYPT_PROVIDER_CERT providerCert = (CAPI.CRYPT_PROVIDER_CERT)Marshal.PtrToStructure(CAPI.WTHelperGetProvCertFromChain(chainPtr, 0), typeof(CAPI.CRYPT_PROVIDER_CERT));
+                if (providerCert.cbStruct > 0)
                 {
-                    certificate = new X509Certificate2(pCert.pCert);
+                    certificate = new X509Certificate2(providerCert.pCert);
                 }
             }
             return certificate;
@@ -198,8 +196,7 @@ namespace IXVEVO.SureRun.Ready.Helper
         {
             // The same name is used both to locate the file in the system directory and as the
             // expected OriginalFilename.
-            bool returnValue = ValidateOriginalFileName(WinSys32FullPath(originalFileName), originalFileName);
-            return returnValue;
+            return ValidateOriginalFileName(WinSys32FullPath(originalFileName), originalFileName);
         }
 
         /// <summary>
@@ -259,10 +256,10 @@ namespace IXVEVO.SureRun.Ready.Helper
         /// <summary>
         /// Tries the embedded Authenticode signature first and falls back to a system catalog only
         /// when that check fails. In lookup mode it returns true once any signer name is read, and
-        /// publisher holds that name. Otherwise oPublisher is the expected pattern, and the result
-        /// is true when a signer matches it. Any exception yields false.
+        /// publisher holds that name. Otherwise expectedPublisher is a pattern, and the result is
+        /// true when a signer matches it. Any exception yields false.
         /// </summary>
-        private bool Validate(string fileName, out string publisher, bool  getPublisher, string oPublisher)
+        private bool Validate(string fileName, out string publisher, bool getPublisher, string expectedPublisher)
         {
             Logging.HpLogger.Log.TraceIn();
             bool returnValue = false;
@@ -270,22 +267,22 @@ namespace IXVEVO.SureRun.Ready.Helper
             byte[] rgbAction = WINTRUST_ACTION_GENERIC_VERIFY_V2.ToByteArray();
             CAPI.WINTRUST_SIGNATURE_SETTINGS signatureSettings = new CAPI.WINTRUST_SIGNATURE_SETTINGS();
             CAPI.WINTRUST_DATA data = new CAPI.WINTRUST_DATA();
-            publisher = oPublisher;
+            publisher = expectedPublisher;
 
             IntPtr ptrFile = PtrFilePath(fileName);
             IntPtr ptrFileInfo = IntPtr.Zero;
-            IntPtr ptrSignatureSettingsPtr = IntPtr.Zero;
+            IntPtr ptrSignatureSettings = IntPtr.Zero;
             IntPtr ptrGuidAction = IntPtr.Zero;
             IntPtr ptrFileHandle = IntPtr.Zero;
             IntPtr ptrCatalogContext = IntPtr.Zero;
-            IntPtr ptrCatalogContextContext = IntPtr.Zero;
+            IntPtr ptrCatalogInfoContext = IntPtr.Zero;
             IntPtr ptrByteHash = IntPtr.Zero;
             IntPtr ptrCatalogInfo = IntPtr.Zero;
             IntPtr ptrData = IntPtr.Zero;
-            IntPtr ptrDataData = IntPtr.Zero;
+            IntPtr ptrCatalogData = IntPtr.Zero;
             try
             {
-                CAPI.WINTRUST_FILE_INFO fileInfo = FileINFO(ptrFile);
+                CAPI.WINTRUST_FILE_INFO fileInfo = WinTrustFileInfo(ptrFile);
 
                 ptrFileInfo = Marshal.AllocHGlobal(fileInfo.cbStruct);
                 try
@@ -294,14 +291,14 @@ namespace IXVEVO.SureRun.Ready.Helper
                     data = WinTrustData(ptrFileInfo);
 
                     signatureSettings = new CAPI.WINTRUST_SIGNATURE_SETTINGS();
-                    ptrSignatureSettingsPtr = PtrSignatureSettings(ref signatureSettings);
+                    ptrSignatureSettings = PtrSignatureSettings(ref signatureSettings);
                     try
                     {
                         //Get signature settings and set the parameter value for WINTRUST_SIGNATURE_SETTINGS
-                        if (ptrSignatureSettingsPtr != IntPtr.Zero)
+                        if (ptrSignatureSettings != IntPtr.Zero)
                         {
-                            Marshal.StructureToPtr(signatureSettings, ptrSignatureSettingsPtr, true);
-                            data.pSignatureSettings = ptrSignatureSettingsPtr;
+                            Marshal.StructureToPtr(signatureSettings, ptrSignatureSettings, true);
+                            data.pSignatureSettings = ptrSignatureSettings;
                         }
 
                         ptrGuidAction = Marshal.AllocHGlobal(rgbAction.Length);
@@ -315,7 +312,7 @@ namespace IXVEVO.SureRun.Ready.Helper
                             {
                                 Marshal.StructureToPtr(data, ptrData, true);
 
-                                Int32 lStatus = CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
+                                Int32 lStatus = CAPI.WinVerifyTrust(hWnd, ptrGuidAction, ptrData);
 
                                 // CRYPT_PROVIDER_DATA structure has been created, but we must close it.
                                 data.dwStateAction = WTD_STATEACTION_CLOSE;
@@ -323,36 +320,36 @@ namespace IXVEVO.SureRun.Ready.Helper
                                 // close the CRYPT_PROVIDER_DATA structure that was
                                 // created by the WinVerifyTrust call.
                                 Marshal.StructureToPtr(data, ptrData, true);
-                                CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
+                                CAPI.WinVerifyTrust(hWnd, ptrGuidAction, ptrData);
 
                                 // Zero means the primary signature is present and trusted. Any
                                 // other status sends the file to the catalog lookup instead.
                                 if (lStatus == 0)
                                 {
                                     //Get the signature settings 
-                                    if (ptrSignatureSettingsPtr != IntPtr.Zero)
+                                    if (ptrSignatureSettings != IntPtr.Zero)
                                     {
                                         // Reads back the settings block, because WinVerifyTrust
                                         // writes cSecondarySigs into unmanaged memory, not into
                                         // the managed copy.
-                                        signatureSettings = (CAPI.WINTRUST_SIGNATURE_SETTINGS)Marshal.PtrToStructure(ptrSignatureSettingsPtr, typeof(CAPI.WINTRUST_SIGNATURE_SETTINGS));
+                                        signatureSettings = (CAPI.WINTRUST_SIGNATURE_SETTINGS)Marshal.PtrToStructure(ptrSignatureSettings, typeof(CAPI.WINTRUST_SIGNATURE_SETTINGS));
                                     }
                                     // Counts the primary signature plus the secondary ones that
                                     // WinVerifyTrust reported. For a file with one primary and one
                                     // nested signature, cSecondarySigs is 1 and the loop makes 2
                                     // passes. Without signature settings the count stays 0, so
                                     // there is exactly one pass.
-                                    Int32 signerCount = signatureSettings.cSecondarySigs + 1;
-                                    for (Int32 idxSigner = 0; idxSigner < signerCount; idxSigner++)
+                                    Int32 signatureCount = signatureSettings.cSecondarySigs + 1;
+                                    for (Int32 idxSignature = 0; idxSignature < signatureCount; idxSignature++)
                                     {
-                                        if (ptrSignatureSettingsPtr != IntPtr.Zero)
+                                        if (ptrSignatureSettings != IntPtr.Zero)
                                         {
-                                            signatureSettings.dwIndex = idxSigner;
+                                            signatureSettings.dwIndex = idxSignature;
                                             // Together with dwIndex, this makes each pass verify
                                             // only the signature at that index, not the primary
                                             // one again.
                                             signatureSettings.dwFlags = WSS_VERIFY_SPECIFIC;
-                                            Marshal.StructureToPtr(signatureSettings, ptrSignatureSettingsPtr, true);
+                                            Marshal.StructureToPtr(signatureSettings, ptrSignatureSettings, true);
                                         }
                                         data.dwStateAction = WTD_STATEACTION_VERIFY;
                                         // Clears the state handle so each pass gets a fresh
@@ -360,7 +357,7 @@ namespace IXVEVO.SureRun.Ready.Helper
                                         // when verification fails.
                                         data.hWVTStateData = IntPtr.Zero;
                                         Marshal.StructureToPtr(data, ptrData, true);
-                                        lStatus = CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
+                                        lStatus = CAPI.WinVerifyTrust(hWnd, ptrGuidAction, ptrData);
                                         try
                                         {
                                             if (lStatus == 0)
@@ -377,10 +374,10 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                 // later mismatch never resets it. In
                                                 // publisher-lookup mode, the last signer read
                                                 // decides the returned name.
-                                                for (Int32 idxSgnr = 0; idxSgnr < provData.csSigners; idxSgnr++)
+                                                for (Int32 idxSigner = 0; idxSigner < provData.csSigners; idxSigner++)
                                                 {
                                                     string algo = "";
-                                                    using (X509Certificate2 certificate = GetSignaturesFromAssembly(ptrProvData, idxSgnr, ref algo))
+                                                    using (X509Certificate2 certificate = GetSignerCertificate(ptrProvData, idxSigner, ref algo))
                                                     {
                                                         // Compares the signer's simple name, usually its
                                                         // common name, against the pattern.
@@ -411,7 +408,7 @@ namespace IXVEVO.SureRun.Ready.Helper
                                             data = (CAPI.WINTRUST_DATA)Marshal.PtrToStructure(ptrData, typeof(CAPI.WINTRUST_DATA));
                                             data.dwStateAction = WTD_STATEACTION_CLOSE;
                                             Marshal.StructureToPtr(data, ptrData, true);
-                                            CAPI.WinVerifyTrust(hWind, ptrGuidAction, ptrData);
+                                            CAPI.WinVerifyTrust(hWnd, ptrGuidAction, ptrData);
                                         }
                                     }
                                 }
@@ -435,21 +432,21 @@ namespace IXVEVO.SureRun.Ready.Helper
                                             if (CAPI.CryptCATAdminAcquireContext(out ptrCatalogContext, out DRIVER_ACTION_VERIFY, 0))
                                             {
                                                 // Compare the file's hash with the hash in the catalog file.
-                                                ptrCatalogContextContext = CAPI.CryptCATAdminEnumCatalogFromHash(ptrCatalogContext, rgbHash, dwCount, 0, IntPtr.Zero);
+                                                ptrCatalogInfoContext = CAPI.CryptCATAdminEnumCatalogFromHash(ptrCatalogContext, rgbHash, dwCount, 0, IntPtr.Zero);
 
                                                 // If CatAdminEnumCatalogFromHash returns non-NULL, the file's hash was found in a catalog.
                                                 // Validate the the file using its hash.
-                                                if (ptrCatalogContextContext != IntPtr.Zero)
+                                                if (ptrCatalogInfoContext != IntPtr.Zero)
                                                 {
                                                     CAPI.CATALOG_INFO catalogInfo = new CAPI.CATALOG_INFO();
 
                                                     // Retrieve the file name of the catalog that 
                                                     // the caller-specified file hash is a member of.
-                                                    if (CAPI.CryptCATCatalogInfoFromContext(ptrCatalogContextContext, out catalogInfo, 0))
+                                                    if (CAPI.CryptCATCatalogInfoFromContext(ptrCatalogInfoContext, out catalogInfo, 0))
                                                     {
                                                         // The hash in string form becomes the member tag
                                                         // that the catalog entry is checked against.
-                                                        string chash = ByteHelper.ByteArrayToString(rgbHash);
+                                                        string memberTag = ByteHelper.ByteArrayToString(rgbHash);
                                                         ptrByteHash = Marshal.AllocHGlobal(rgbHash.Length);
                                                         Marshal.Copy(rgbHash, 0, ptrByteHash, rgbHash.Length);
 
@@ -462,7 +459,7 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                         catInfo.dwCatalogVersion = 0;
                                                         catInfo.pcwszCatalogFilePath = Marshal.StringToHGlobalAuto(catalogInfo.wszCatalogFile);
                                                         catInfo.pcwszMemberFilePath = Marshal.StringToHGlobalAuto(fileName);
-                                                        catInfo.pcwszMemberTag = Marshal.StringToHGlobalAuto(chash);
+                                                        catInfo.pcwszMemberTag = Marshal.StringToHGlobalAuto(memberTag);
                                                         catInfo.hMemberFile = IntPtr.Zero;
                                                         catInfo.cbCalculatedFileHash = dwCount;
                                                         catInfo.pbCalculatedFileHash = ptrByteHash;
@@ -485,9 +482,9 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                         catalogData.dwProvFlags = 0;
                                                         catalogData.dwUIContext = 0;
 
-                                                        ptrDataData = Marshal.AllocHGlobal(catalogData.cbStruct);
-                                                        Marshal.StructureToPtr(catalogData, ptrDataData, true);
-                                                        lStatus = CAPI.WinVerifyTrust(IntPtr.Zero, ptrGuidAction, ptrDataData);
+                                                        ptrCatalogData = Marshal.AllocHGlobal(catalogData.cbStruct);
+                                                        Marshal.StructureToPtr(catalogData, ptrCatalogData, true);
+                                                        lStatus = CAPI.WinVerifyTrust(IntPtr.Zero, ptrGuidAction, ptrCatalogData);
                                                         try
                                                         {
                                                             if (lStatus == 0)
@@ -495,13 +492,13 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                                 // When a pattern was given, the catalog file's own
                                                                 // signature is read through a recursive call in
                                                                 // lookup mode, and its signer is matched against the
-                                                                // pattern. The recursive call overwrites oPublisher
+                                                                // pattern. The recursive call overwrites expectedPublisher
                                                                 // with that signer's name.
-                                                                if (oPublisher != String.Empty)
+                                                                if (expectedPublisher != String.Empty)
                                                                 {
-                                                                    if (Validate(catalogInfo.wszCatalogFile, out oPublisher, true, publisher) && PublisherMatches(oPublisher, publisher))
+                                                                    if (Validate(catalogInfo.wszCatalogFile, out expectedPublisher, true, publisher) && PublisherMatches(expectedPublisher, publisher))
                                                                     {
-                                                                        Logging.HpLogger.Log.Verbose("The file is signed by the catalog and the publisher matched with " + oPublisher);
+                                                                        Logging.HpLogger.Log.Verbose("The file is signed by the catalog and the publisher matched with " + expectedPublisher);
                                                                         returnValue = true;
                                                                     }
                                                                     else
@@ -515,7 +512,7 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                                     // In lookup mode the publisher is the catalog
                                                                     // file's own signer, read the same way.
                                                                     Logging.HpLogger.Log.Verbose("The file is signed by the catalog");
-                                                                    returnValue = !getPublisher || Validate(catalogInfo.wszCatalogFile, out publisher, true, oPublisher);
+                                                                    returnValue = !getPublisher || Validate(catalogInfo.wszCatalogFile, out publisher, true, expectedPublisher);
                                                                 }
                                                             }
                                                             else
@@ -529,10 +526,10 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                         {
                                                             // Call WinVerifyTrust to close and free the state data
                                                             // that the catalog verify call stored.
-                                                            catalogData = (CAPI.WINTRUST_DATA)Marshal.PtrToStructure(ptrDataData, typeof(CAPI.WINTRUST_DATA));
+                                                            catalogData = (CAPI.WINTRUST_DATA)Marshal.PtrToStructure(ptrCatalogData, typeof(CAPI.WINTRUST_DATA));
                                                             catalogData.dwStateAction = WTD_STATEACTION_CLOSE;
-                                                            Marshal.StructureToPtr(catalogData, ptrDataData, true);
-                                                            lStatus = CAPI.WinVerifyTrust(IntPtr.Zero, ptrGuidAction, ptrDataData);
+                                                            Marshal.StructureToPtr(catalogData, ptrCatalogData, true);
+                                                            lStatus = CAPI.WinVerifyTrust(IntPtr.Zero, ptrGuidAction, ptrCatalogData);
 
                                                             Marshal.FreeHGlobal(catInfo.pcwszCatalogFilePath);
                                                             Marshal.FreeHGlobal(catInfo.pcwszMemberFilePath);
@@ -541,8 +538,8 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                             // Each buffer is zeroed after it is freed so that
                                                             // the outer finally block does not free it a second
                                                             // time.
-                                                            Marshal.FreeHGlobal(ptrDataData);
-                                                            ptrDataData = IntPtr.Zero;
+                                                            Marshal.FreeHGlobal(ptrCatalogData);
+                                                            ptrCatalogData = IntPtr.Zero;
 
                                                             // Free allocated memory before exiting the routine
                                                             Marshal.FreeHGlobal(ptrCatalogInfo);
@@ -552,8 +549,8 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                             ptrByteHash = IntPtr.Zero;
 
                                                             // Free the catalog information
-                                                            CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogContextContext, 0);
-                                                            ptrCatalogContextContext = IntPtr.Zero;
+                                                            CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogInfoContext, 0);
+                                                            ptrCatalogInfoContext = IntPtr.Zero;
 
 
                                                             CAPI.CryptCATAdminReleaseContext(ptrCatalogContext, 0);
@@ -573,13 +570,13 @@ namespace IXVEVO.SureRun.Ready.Helper
                                                         CAPI.CloseHandle(ptrFileHandle);
                                                         ptrFileHandle = IntPtr.Zero;
 
-                                                        bool bClosHandle = CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogContextContext, 0);
-                                                        ptrCatalogContextContext = IntPtr.Zero;
-                                                        Logging.HpLogger.Log.Verbose($"Catalog context handle closed={bClosHandle}");
+                                                        bool handleClosed = CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogInfoContext, 0);
+                                                        ptrCatalogInfoContext = IntPtr.Zero;
+                                                        Logging.HpLogger.Log.Verbose($"Catalog context handle closed={handleClosed}");
 
-                                                        bClosHandle = CAPI.CryptCATAdminReleaseContext(ptrCatalogContext, 0);
+                                                        handleClosed = CAPI.CryptCATAdminReleaseContext(ptrCatalogContext, 0);
                                                         ptrCatalogContext = IntPtr.Zero;
-                                                        Logging.HpLogger.Log.Verbose($"Catalog handle closed={bClosHandle}");
+                                                        Logging.HpLogger.Log.Verbose($"Catalog handle closed={handleClosed}");
                                                     }
                                                 }
 
@@ -634,10 +631,10 @@ namespace IXVEVO.SureRun.Ready.Helper
                     }
                     finally
                     {
-                        if (ptrSignatureSettingsPtr != IntPtr.Zero)
+                        if (ptrSignatureSettings != IntPtr.Zero)
                         {
-                            Marshal.FreeHGlobal(ptrSignatureSettingsPtr);
-                            ptrSignatureSettingsPtr = IntPtr.Zero;
+                            Marshal.FreeHGlobal(ptrSignatureSettings);
+                            ptrSignatureSettings = IntPtr.Zero;
                         }
                     }
                 }
@@ -662,9 +659,9 @@ namespace IXVEVO.SureRun.Ready.Helper
                 {
                     Marshal.FreeHGlobal(ptrFileInfo);
                 }
-                if (ptrSignatureSettingsPtr != IntPtr.Zero)
+                if (ptrSignatureSettings != IntPtr.Zero)
                 {
-                    Marshal.FreeHGlobal(ptrSignatureSettingsPtr);
+                    Marshal.FreeHGlobal(ptrSignatureSettings);
                 }
                 if (ptrGuidAction != IntPtr.Zero)
                 {
@@ -674,17 +671,17 @@ namespace IXVEVO.SureRun.Ready.Helper
                 {
                     CAPI.CloseHandle(ptrFileHandle);
                 }
-                if (ptrCatalogContextContext != IntPtr.Zero)
+                if (ptrCatalogInfoContext != IntPtr.Zero)
                 {
-                    CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogContextContext, 0);
+                    CAPI.CryptCATAdminReleaseCatalogContext(ptrCatalogContext, ptrCatalogInfoContext, 0);
                 }
                 if (ptrCatalogContext != IntPtr.Zero)
                 {
                     CAPI.CryptCATAdminReleaseContext(ptrCatalogContext, 0);
                 }
-                if (ptrDataData != IntPtr.Zero)
+                if (ptrCatalogData != IntPtr.Zero)
                 {
-                    Marshal.FreeHGlobal(ptrDataData);
+                    Marshal.FreeHGlobal(ptrCatalogData);
                 }
                 if (ptrCatalogInfo != IntPtr.Zero)
                 {
