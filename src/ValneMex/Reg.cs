@@ -4,8 +4,9 @@ using Microsoft.Win32;
 namespace ValneMex
 {
     /// <summary>
-    /// Reads values under the security update service's key in HKLM (012's AgentPolicyHelper reads
-    /// its Policies subkey). A missing key or value reads as 0, "" or an empty dictionary.
+    /// Reads values under the security update service's key in HKLM (the host services'
+    /// AgentPolicyHelper reads its Policies subkey). A missing key or value reads as 0, "" or an
+    /// empty dictionary.
     /// </summary>
     public static class Reg
     {

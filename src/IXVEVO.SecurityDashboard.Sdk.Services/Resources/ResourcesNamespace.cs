@@ -1,4 +1,4 @@
-// Declares the namespace that 012 ContainerBuilderExtensions imports; no type of it is used yet.
+// Declares the namespace that the host services' ContainerBuilderExtensions imports; no type of it is used.
 namespace IXVEVO.SecurityDashboard.Sdk.Services.Resources
 {
 }
