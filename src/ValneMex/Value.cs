@@ -8,7 +8,7 @@ namespace ValneMex
     /// </summary>
     public static class Value
     {
-        public static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        public static readonly DateTime Epoch = DateTime.UnixEpoch;
 
         public static object? Get(Dictionary<string, object?>? dict, string key)
         {
