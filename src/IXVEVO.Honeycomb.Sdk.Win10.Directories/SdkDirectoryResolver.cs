@@ -7,29 +7,29 @@ public class SdkDirectoryResolver: ISdkDirectoryResolver
 {
     public ISdkDirectories ResolveSdkDirectories(SdkRootDirectory rootDirectory)
     {
-        string? rootRootDirectory;
+        string? specialFolderPath;
         switch (rootDirectory)
         {
             case SdkRootDirectory.CommonApplicationData:
-                rootRootDirectory = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+                specialFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
                 break;
             case SdkRootDirectory.LocalApplicationData:
-                rootRootDirectory = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+                specialFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                 break;
             case SdkRootDirectory.RoamingApplicationData:
-                rootRootDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                specialFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                 break;
             default:
                 ExceptionHelper.ThrowArgumentOutOfRangeException(nameof(rootDirectory), rootDirectory);
                 // The compiler does not treat the helper call as ending this branch, so this
                 // assignment keeps the variable definitely assigned.
-                rootRootDirectory = null;
+                specialFolderPath = null;
                 break;
         }
 
         // With a machine-wide root of C:\ProgramData, data ends up under
         // C:\ProgramData\IXVEVO\honeycomb-sdk\data.
-        string sdkRootDirectory = Path.Join(rootRootDirectory, "IXVEVO", "honeycomb-sdk");
+        string sdkRootDirectory = Path.Join(specialFolderPath, "IXVEVO", "honeycomb-sdk");
 
         string dataDirectory = Path.Join(sdkRootDirectory, "data");
         string configDirectory = Path.Join(sdkRootDirectory, "config");
