@@ -15,8 +15,8 @@ public sealed class FeatureByteReader : IFeatureByteReader
         var scope = new ManagementScope("\\\\.\\root\\HP\\InstrumentedBIOS");
         var query = new ObjectQuery("SELECT * FROM HP_BIOSSetting WHERE Name LIKE '%Feature Byte%'");
 
-        using var multipleObject = new ManagementObjectSearcher(scope, query);
-        using var results = multipleObject.Get();
+        using var searcher = new ManagementObjectSearcher(scope, query);
+        using var results = searcher.Get();
 
         foreach (var o in results)
         {

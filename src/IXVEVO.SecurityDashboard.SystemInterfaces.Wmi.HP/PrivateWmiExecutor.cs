@@ -13,7 +13,7 @@ public sealed class PrivateWmiExecutor : IWmiExecutor
 
     public DataOut InvokeMethod(DataIn dataIn)
     {
-        ManagementObject? management = null;
+        ManagementObject? instance = null;
 
         using (var managementClass = new ManagementClass(Namespace, ClassName, ObjectGetOptionsHelper.Empty))
         using (var instances = managementClass.GetInstances())
@@ -21,29 +21,27 @@ public sealed class PrivateWmiExecutor : IWmiExecutor
             // Only the last instance enumerated is kept; the ones before it are disposed.
             foreach (var managementObject in instances.Cast<ManagementObject>())
             {
-                management?.Dispose();
-                management = managementObject;
+                instance?.Dispose();
+                instance = managementObject;
             }
         }
         
         try
         {
-            using var inParameters = management!.GetMethodParameters(dataIn.GetMethod());
+            using var inParameters = instance!.GetMethodParameters(dataIn.GetMethod());
             using var input = WmiHelper.CreateInput(dataIn);
             
             inParameters["InData"] = input;
             
-            using var result = management.InvokeMethod(dataIn.GetMethod(), inParameters, InvokeMethodOptionsHelper.Empty);
+            using var result = instance.InvokeMethod(dataIn.GetMethod(), inParameters, InvokeMethodOptionsHelper.Empty);
             
             // The output is read before result is disposed, because it comes from result's embedded
             // OutData object.
-            var output = WmiHelper.CreateOutput((ManagementBaseObject) result["OutData"]);
-            
-            return output;
+            return WmiHelper.CreateOutput((ManagementBaseObject) result["OutData"]);
         }
         finally
         {
-            management?.Dispose();
+            instance?.Dispose();
         }
     }
 }

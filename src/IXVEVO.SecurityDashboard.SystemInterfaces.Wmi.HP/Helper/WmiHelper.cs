@@ -25,7 +25,7 @@ public static class WmiHelper
     /// </summary>
     private static object? CreateDefault(Type type) => type.IsValueType ? Activator.CreateInstance(type) : null;
 
-    public static DataOut CreateOutput(ManagementBaseObject mbo)
+    public static DataOut CreateOutput(ManagementBaseObject outData)
     {
         var dataOut = new DataOut();
 
@@ -37,7 +37,7 @@ public static class WmiHelper
             {
                 // A missing property throws ManagementException. The default value is kept in that
                 // case.
-                value = mbo[propertyInfo.Name];
+                value = outData[propertyInfo.Name];
             }
             catch (ManagementException)
             {
