@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Controls;
+using IXVEVO.Honeycomb.Sdk.Win10.Common;
 
 namespace IXVEVO.SecurityDashboard.Host.UI.ChildWindow;
 
@@ -8,7 +9,7 @@ public sealed class BusyWaitController : IAsyncDisposable
 {
     private readonly Grid                    _childWindowContainer;
     private readonly NeoChildWindow          _childWindow;
-    private IXVEVO.Honeycomb.Sdk.Win10.Common.State _state;
+    private State _state;
 
     public BusyWaitController(
         Grid                    childWindowContainer,
@@ -17,14 +18,14 @@ public sealed class BusyWaitController : IAsyncDisposable
         _childWindowContainer = childWindowContainer;
         _childWindow          = childWindow;
 
-        _state.Transition(1);
+        _state.Transition(State.Value.Instantiated);
     }
 
     public async ValueTask DisposeAsync()
     {
         // Closing and removal run only when both references are set and BeginDispose returns below
-        // int.MaxValue - 1. EndDispose runs in every case.
-        if (_state.BeginDispose() < int.MaxValue - 1 && _childWindow != null && _childWindowContainer != null)
+        // Disposing. EndDispose runs in every case.
+        if (_state.BeginDispose() < State.Disposing && _childWindow != null && _childWindowContainer != null)
         {
             _childWindow!.Close();
             _childWindowContainer!.Children.Remove(_childWindow);
