@@ -20,8 +20,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.ToastNotification
                     // make the window visible before ShowToastAsync is called, without this the GetBoundingClientRect returns 0
                     toastWindow.Show();
                 });
-                var result = await toastWindow.ShowToastAsync(new ToastNotificationContent(title, customToastControl, autoClose));
-                return result;
+                return await toastWindow.ShowToastAsync(new ToastNotificationContent(title, customToastControl, autoClose));
             }
             catch (Exception)
             {

@@ -239,36 +239,36 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
                 "Updating Tray Icon - Status: {Status}",
                 currentAppStatus);
 
-            Stream myStream;
+            Stream iconStream;
 
             switch (currentAppStatus)
             {
                 case ApplicationHealth.Unknown:
-                    myStream = Application.GetResourceStream(AppStatusIcons.DefaultTrayIconPath).Stream;
+                    iconStream = Application.GetResourceStream(AppStatusIcons.DefaultTrayIconPath).Stream;
                     break;
                 case ApplicationHealth.Healthy:
-                    myStream = Application.GetResourceStream(AppStatusIcons.NormalTrayIconPath).Stream;
+                    iconStream = Application.GetResourceStream(AppStatusIcons.NormalTrayIconPath).Stream;
                     break;
                 case ApplicationHealth.Warning:
-                    myStream = Application.GetResourceStream(AppStatusIcons.WarningTrayIconPath).Stream;
+                    iconStream = Application.GetResourceStream(AppStatusIcons.WarningTrayIconPath).Stream;
                     break;
                 case ApplicationHealth.Error:
-                    myStream = Application.GetResourceStream(AppStatusIcons.ErrorTrayIconPath).Stream;
+                    iconStream = Application.GetResourceStream(AppStatusIcons.ErrorTrayIconPath).Stream;
                     break;
                 default:
-                    myStream = Stream.Null;
+                    iconStream = Stream.Null;
                     break;
             }
 
             // Stream.Null is the sentinel for "no icon to show", which is the default case above.
-            if (myStream.Equals(Stream.Null))
+            if (iconStream.Equals(Stream.Null))
                 return;
 
             var previousIcon = _notifyIcon!.Icon;
-            _notifyIcon.Icon = new Icon(myStream);
+            _notifyIcon.Icon = new Icon(iconStream);
             previousIcon?.Dispose();
             // The Icon has already read the stream, so the resource stream can be closed here.
-            myStream.Dispose();
+            iconStream.Dispose();
         }
         private void HandleAppHealthMessage(AppHealthMessage message)
         {
@@ -317,7 +317,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
             SdkIdentifier? sdkIdentifier)
         {
             // There should only be one item, but make sure to remove any duplicates.
-            var itemsToRemove = _moduleContextMenuItems.Select(x => x)
+            var itemsToRemove = _moduleContextMenuItems
                 .Where(x => (x.Name == itemId
                     && x.Tag == sdkIdentifier))
                     .ToArray();
@@ -328,9 +328,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
                 _hostLogger.Warning("Duplicate Items Found (Removing All): {id}", itemId);
             }
 
-            foreach (var remove in itemsToRemove)
+            foreach (var itemToRemove in itemsToRemove)
             {
-                _moduleContextMenuItems.Remove(remove);
+                _moduleContextMenuItems.Remove(itemToRemove);
             }
 
             // Returns false when nothing matched, which lets callers tell an update apart from an
@@ -362,11 +362,10 @@ namespace IXVEVO.SecurityDashboard.Host.UI.TrayApp
                 _notifyIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
             }
 
-            var modulesContextMenuItems = _notifyIcon.ContextMenuStrip.Items as ToolStripItemCollection;
             // Items are grouped by module rank, then by the module's own RelativeOrder. For
             // example, ranks 1,0,1 with orders 2,5,1 give the sequence (0,5),(1,1),(1,2).
-            var modulesRunContextMenuItems = _moduleContextMenuItems.OrderBy(x => x.ModuleOrder).ThenBy(x => x.RelativeOrder).ToArray();
-            modulesContextMenuItems!.AddRange(modulesRunContextMenuItems);
+            var sortedModuleMenuItems = _moduleContextMenuItems.OrderBy(x => x.ModuleOrder).ThenBy(x => x.RelativeOrder).ToArray();
+            _notifyIcon.ContextMenuStrip.Items.AddRange(sortedModuleMenuItems);
         }
 
         private void HandleRemoveModuleContextMenuItem(RemoveModuleContextMenuItemMessage message)
