@@ -40,20 +40,20 @@ public class IconHelper
     /// <param name="index">Can be negative, in which case it denotes an identifier.</param>
     private static Bitmap?GetIconBitmapFromFile(string filePath , int index , IconSize iconSize)
     {
-        const uint numIconsExtracted = 1;
+        const uint iconCount = 1;
 
         // One slot is enough because only one icon is requested. The same array goes to whichever
         // size is wanted, so the handle is always read from slot zero.
-        var largeIcons = new IntPtr[numIconsExtracted];
+        var iconHandles = new IntPtr[iconCount];
         var largeIconPtrs = iconSize == IconSize.LargeIcon
-            ? largeIcons
+            ? iconHandles
             : null;
         var smallIconPtrs = iconSize == IconSize.SmallIcon
-            ? largeIcons
+            ? iconHandles
             : null;
         // The other size argument is null, so ExtractIconEx fills only the requested size. A
         // result of zero or less means no icon was extracted and nothing needs destroying.
-        if (ExtractIconEx(filePath, index, largeIconPtrs, smallIconPtrs, numIconsExtracted) <= 0)
+        if (ExtractIconEx(filePath, index, largeIconPtrs, smallIconPtrs, iconCount) <= 0)
         {
             return null;
         }
@@ -62,13 +62,13 @@ public class IconHelper
         {
             // ToBitmap copies the pixels into a managed Bitmap. That is why the icon handle can be
             // destroyed in the finally block right after.
-            var icon = Icon.FromHandle(largeIcons[0]);
+            var icon = Icon.FromHandle(iconHandles[0]);
             return icon?.ToBitmap();
         }
         finally
         {
             // Runs on both success and exception, so the extracted HICON never leaks.
-            DestroyIcon(largeIcons[0]);
+            DestroyIcon(iconHandles[0]);
         }
     }
 

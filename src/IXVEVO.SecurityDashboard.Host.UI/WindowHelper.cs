@@ -26,9 +26,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI
         /// The handle is zero until the native window exists, so call this from SourceInitialized
         /// or later.
         /// </summary>
-        internal static void SetDarkModeTitleBar(Window w)
+        internal static void SetDarkModeTitleBar(Window window)
         {
-            nint windowHandle = new WindowInteropHelper(w).Handle;
+            nint windowHandle = new WindowInteropHelper(window).Handle;
             // 1 requests a dark title bar and 0 the default light one, so the bar follows the
             // current theme.
             uint useDarkMode = ThemeHelper.UseDarkTheme() ? (uint)1 : 0;
@@ -38,9 +38,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI
         /// <summary>
         /// This has the same handle rule as SetDarkModeTitleBar.
         /// </summary>
-        internal static void SetRoundedCorners(Window w)
+        internal static void SetRoundedCorners(Window window)
         {
-            nint windowHandle = new WindowInteropHelper(w).Handle;
+            nint windowHandle = new WindowInteropHelper(window).Handle;
             uint round = (uint)DWM_WINDOW_CORNER_PREFERENCE.DWMWCP_ROUND;
             DwmSetWindowAttribute(windowHandle, DWMWINDOWATTRIBUTE.DWMWA_WINDOW_CORNER_PREFERENCE, ref round, sizeof(uint));
         }

@@ -48,16 +48,16 @@ namespace IXVEVO.SecurityDashboard.Host.UI.ToastNotification
                 // Right-to-left cultures mirror the toast into the bottom-left corner.
                 if (CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft)
                 {
-                    var desPoint = matrix.Transform(GetPrimaryScreenBottomLeft());
-                    window.Left = desPoint.X + gap;
-                    window.Top = desPoint.Y - window.ActualHeight - gap;
+                    var corner = matrix.Transform(GetPrimaryScreenBottomLeft());
+                    window.Left = corner.X + gap;
+                    window.Top = corner.Y - window.ActualHeight - gap;
                 }
                 else
                 {
-                    var desPoint = matrix.Transform(GetPrimaryScreenBottomRight());
+                    var corner = matrix.Transform(GetPrimaryScreenBottomRight());
                     // Example: edge at 1280, width 300, gap 8 gives Left = 972.
-                    window.Left = desPoint.X - window.ActualWidth - gap;
-                    window.Top = desPoint.Y - window.ActualHeight - gap;
+                    window.Left = corner.X - window.ActualWidth - gap;
+                    window.Top = corner.Y - window.ActualHeight - gap;
                 }
             }
     

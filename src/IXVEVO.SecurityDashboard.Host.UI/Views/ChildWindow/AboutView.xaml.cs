@@ -42,27 +42,27 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
             // Any item container serves as target, since scroll commands route up from it to the
             // list's ScrollViewer. It is null for an empty list or an ungenerated first item, and
             // the command then targets the focused element.
-            var ScollItem = Modules.ItemContainerGenerator.ContainerFromIndex(0);
+            var scrollItem = Modules.ItemContainerGenerator.ContainerFromIndex(0);
             switch (e.Key)
             {
                 case Key.Down:
                 case Key.J:
-                    ScrollBar.LineDownCommand.Execute(null, ScollItem as IInputElement);
+                    ScrollBar.LineDownCommand.Execute(null, scrollItem as IInputElement);
                     break;
 
                 case Key.Up:
                 case Key.K:
-                    ScrollBar.LineUpCommand.Execute(null, ScollItem as IInputElement);
+                    ScrollBar.LineUpCommand.Execute(null, scrollItem as IInputElement);
                     break;
 
                 case Key.PageDown:
                 case Key.D:
-                    ScrollBar.PageDownCommand.Execute(null, ScollItem as IInputElement);
+                    ScrollBar.PageDownCommand.Execute(null, scrollItem as IInputElement);
                     break;
 
                 case Key.PageUp:
                 case Key.U:
-                    ScrollBar.PageUpCommand.Execute(null, ScollItem as IInputElement);
+                    ScrollBar.PageUpCommand.Execute(null, scrollItem as IInputElement);
                     break;
             }
         }

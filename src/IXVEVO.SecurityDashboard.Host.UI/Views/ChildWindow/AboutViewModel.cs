@@ -169,12 +169,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
 
         private string GetComputerID()
         {
-            var strComputerID = string.Empty;
+            var computerID = string.Empty;
             try
             {
                 // Read as a string from the local machine hive with an empty default, so a missing
                 // value ends up as the default text below.
-                strComputerID = (string)_registryServiceLocal.GetValue(KeyPathValidation.ToGetString(KeyPath.LocalMachine), _computerID_registryKey, string.Empty);
+                computerID = (string)_registryServiceLocal.GetValue(KeyPathValidation.ToGetString(KeyPath.LocalMachine), _computerID_registryKey, string.Empty);
             }
             catch (Exception e)
             {
@@ -183,7 +183,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
                 _hostLogger.Debug(e, "Unable to get Fingerprint in AboutViewModel - using the default value of ({Default})", string.Empty);
             }
 
-            return ProcessFingerprintString(strComputerID);
+            return ProcessFingerprintString(computerID);
         }
 
         /// <summary>
@@ -193,10 +193,10 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
         /// </summary>
         private static string ProcessFingerprintString(string fingerprint)
         {
-            var defaultResult = Strings.ComputerID_DefaultValue;
+            var result = Strings.ComputerID_DefaultValue;
             if (fingerprint.Length >= 16)
             {
-                defaultResult = fingerprint.Substring(0, 4)
+                result = fingerprint.Substring(0, 4)
                     + "-"
                     + fingerprint.Substring(4, 4)
                     + "-"
@@ -205,7 +205,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
                     + fingerprint.Substring(12, 4);
             }
 
-            return defaultResult;
+            return result;
         }
 
         private void HandleStateChange(ModuleStateChangeMessage message)

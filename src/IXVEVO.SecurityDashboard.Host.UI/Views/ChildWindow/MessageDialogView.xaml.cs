@@ -19,12 +19,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
 
             // Dark theme and high-contrast dark theme both use the "_HighContrast" icon files; any
             // other theme uses the plain ones.
-            var isHighContrastMode = IXVEVO.SecurityDashboard.Sdk.Modules.ThemeHelper.UseDarkTheme()
+            var useHighContrastImages = IXVEVO.SecurityDashboard.Sdk.Modules.ThemeHelper.UseDarkTheme()
                 || IXVEVO.SecurityDashboard.Sdk.Modules.ThemeHelper.UseHighContrastDarkTheme();
 
             var imageRootPath = $"../../Resources/Images/";
             var imageFileExtension = ".png";
-            var imageContrastIndicator = isHighContrastMode ? "_HighContrast" : string.Empty;
+            var imageContrastIndicator = useHighContrastImages ? "_HighContrast" : string.Empty;
 
             // Image values not listed here fall back to the information icon. The accessible name
             // below uses the same mapping.

@@ -31,9 +31,9 @@ public sealed class ModulesUnsupportedDetailsViewModel
                "● Module 3";
     }
 
-    public ModulesUnsupportedDetailsViewModel(IUnsupportedAssemblies listUnsupportedAssemblies)
+    public ModulesUnsupportedDetailsViewModel(IUnsupportedAssemblies unsupportedAssemblies)
     {
-        foreach (UnsupportedAssemblyInfo unsupportedAssembly in listUnsupportedAssemblies.UnsupportedAssemblies)
+        foreach (UnsupportedAssemblyInfo unsupportedAssembly in unsupportedAssemblies.UnsupportedAssemblies)
         {
             // Replace removes ".honeycomb" anywhere in the name, so "A.honeycomb" shows as "A".
             Body += $"● {unsupportedAssembly.Assembly.GetName().Name.Replace(_honeycombSuffix, string.Empty)}{NewLine}";
