@@ -112,12 +112,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
         }
 
         /// <summary>
-        /// The two entries are compared through GetHashedBytes rather than as text, and a message
+        /// The two entries are compared through GetUnicodeBytes rather than as text, and a message
         /// is returned only on a mismatch.
         /// </summary>
         private (bool, string) PasswordDoesMatch(SecureString xPassword, SecureString yPassword)
         {
-            if (!xPassword.GetHashedBytes().SequenceEqual(yPassword.GetHashedBytes()))
+            if (!xPassword.GetUnicodeBytes().SequenceEqual(yPassword.GetUnicodeBytes()))
             {
                 return (false, IXVEVO.SecurityDashboard.Host.UI.Resources.Strings.PINDoesNotMatch);
             }
@@ -217,9 +217,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            // The caller receives the hash of the first box. In create mode Submit is enabled only
+            // The caller receives the bytes of the first box. In create mode Submit is enabled only
             // when both boxes match. Cancel returns null instead.
-            Close(CloseReason.ProgrammaticClose, EnterPinBox.SecurePassword.GetHashedBytes());
+            Close(CloseReason.ProgrammaticClose, EnterPinBox.SecurePassword.GetUnicodeBytes());
         }
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
@@ -255,7 +255,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
                     e.Handled = true;
                     if (SubmitButton.IsEnabled)
                     {
-                        Close(CloseReason.ProgrammaticClose, EnterPinBox.SecurePassword.GetHashedBytes());
+                        Close(CloseReason.ProgrammaticClose, EnterPinBox.SecurePassword.GetUnicodeBytes());
                     }
                     break;
                 // Space is blocked on key-down with the same invalid-character message as the text

@@ -5,7 +5,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.ChildWindow
 {
     public static class SecureStringExtensions
     {
-        public static byte[] GetHashedBytes(this SecureString secureString)
+        public static byte[] GetUnicodeBytes(this SecureString secureString)
         {
             var secureStringPtr = Marshal.SecureStringToBSTR(secureString);
             // The four bytes before a BSTR hold its length in bytes, not characters, so a
