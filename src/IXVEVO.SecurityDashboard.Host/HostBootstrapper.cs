@@ -250,7 +250,7 @@ public sealed class HostBootstrapper : BootstrapperBase
             .With(WellKnownPolicies.FromSettings(c.Resolve<ILoggerSettings>(), c.Resolve<ISdkDirectoryResolver>(), App.SdkIdentifier))
         ).As<ICustomLoggingPolicies>().SingleInstance();
 
-        baseContainerBuilder.Register(c => HostSettings.LoadAsync(
+        baseContainerBuilder.Register(c => HostSettings.Load(
                     c.Resolve<ISdkConfigurationManager>(),
                     c.Resolve<ISdkDirectoryResolver>(),
                     CancellationToken.None
@@ -352,25 +352,25 @@ public sealed class HostBootstrapper : BootstrapperBase
 
             IEnumerable<IModuleAssemblySearchResults> moduleAssemblySearchResults = assemblyLocator.FindModuleAssemblyPaths();
 
-            const bool requireSignedAssemblies = false;
-            const bool requireAuthenticodeSignedAssemblies = true;
+            const bool moduleAssemblyIsDownloadedFromInternet = false;
+            const bool verifySupportedOrganizationName = true;
 
             List<X509Certificate2> trustedModuleAssemblyCertificates = new();
 
-            const bool verifyCodeSignature = true;
+            const bool verifyDigitalSignature = true;
 
-            const bool requireSignedAssemblemblySignature = false;
+            const bool enableSignatureTimestampChecks = false;
 
             try
             {
                 moduleAssemblyLoader.LoadModuleAssemblies(
                     _baseLifetimeScope,
                     moduleAssemblySearchResults,
-                    verifyCodeSignature,
-                    requireAuthenticodeSignedAssemblies,
-                    requireSignedAssemblemblySignature,
+                    verifyDigitalSignature,
+                    verifySupportedOrganizationName,
+                    enableSignatureTimestampChecks,
                     enableNetworkRevocationChecks: true,
-                    requireSignedAssemblies,
+                    moduleAssemblyIsDownloadedFromInternet,
                     trustedModuleAssemblyCertificates
                 );
             }
@@ -830,7 +830,7 @@ public sealed class HostBootstrapper : BootstrapperBase
             try
             {
                 SdkDirectoryResolver sdkDirectoryResolver = new();
-                HostSettings settings = HostSettings.LoadAsync(new SdkConfigurationManager(sdkDirectoryResolver), sdkDirectoryResolver, CancellationToken.None);
+                HostSettings settings = HostSettings.Load(new SdkConfigurationManager(sdkDirectoryResolver), sdkDirectoryResolver, CancellationToken.None);
                 SdkIdentifier sdkIdentifier = new(Guid.Empty, SdkSystem.Host, Strings.SdkIdentifierDescription + "-bootstrapper");
                 logger = BuildLogger(sdkDirectoryResolver, sdkIdentifier, settings).LogAssemblyInfo(global::System.Reflection.Assembly.GetExecutingAssembly());
             }

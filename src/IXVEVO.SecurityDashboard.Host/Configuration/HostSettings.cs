@@ -106,7 +106,7 @@ namespace IXVEVO.SecurityDashboard.Host.Configuration
         /// If general settings cannot be loaded from disk, sensible default values are supplied.
         /// </para>
         /// </remarks>
-        public static HostSettings LoadAsync(
+        public static HostSettings Load(
             ISdkConfigurationManager sdkConfigurationManager,
             ISdkDirectoryResolver sdkDirectoryResolver,
             CancellationToken cancellationToken = default)
