@@ -42,7 +42,7 @@ public sealed class ModuleFactory : IXVEVO.Honeycomb.Sdk.Win10.Modules.Hosts.Mod
     {
         lifetimeScope = null;
 
-        IModuleAssembly? moduleAssembly = _moduleAssemblyLoader.LoadedModuleAssemblies.Select(x => x).SingleOrDefault(y => y.ModuleInfos.Contains(moduleInfo));
+        IModuleAssembly? moduleAssembly = _moduleAssemblyLoader.LoadedModuleAssemblies.SingleOrDefault(y => y.ModuleInfos.Contains(moduleInfo));
         if (moduleAssembly is null)
         {
             _hostLogger.Warning("Unable to find Module Assembly for Module: {module}", moduleInfo.SdkIdentifier);

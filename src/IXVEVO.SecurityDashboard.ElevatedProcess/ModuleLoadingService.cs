@@ -84,21 +84,21 @@ public sealed class ModuleLoadingService : BackgroundService
         _hostLogger.Verbose("Finding Modules");
         var searchResults = _moduleAssemblyLocator.FindModuleAssemblyPaths();
 
-        var shouldVerifyThumbprint = false;
+        var verifyDigitalSignature = false;
 #if RELEASE
-		shouldVerifyThumbprint = true;
+		verifyDigitalSignature = true;
 #endif
-        var shouldVerifySignature = false;
+        var verifySupportedOrganizationName = false;
 #if RELEASE
-		shouldVerifySignature = true;
+		verifySupportedOrganizationName = true;
 #endif
 
-        var fallbackThumbprints = new List<X509Certificate2>();
+        var trustedModuleAssemblyCertificates = new List<X509Certificate2>();
 
         _hostLogger.Verbose("Loading Module Assemblies");
         _moduleAssemblyLoader.LoadModuleAssemblies(lifetimeScope, searchResults, 
-            shouldVerifyThumbprint, shouldVerifySignature, false, 
-            true, false, fallbackThumbprints);
+            verifyDigitalSignature, verifySupportedOrganizationName, false, 
+            true, false, trustedModuleAssemblyCertificates);
 
         _hostLogger.Verbose("Loading Modules & Creating Module Lifetime Scopes");
 

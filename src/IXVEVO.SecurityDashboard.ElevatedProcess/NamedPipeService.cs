@@ -53,7 +53,7 @@ public sealed class NamedPipeService : BackgroundService
         ITaskSchedulerMessageHandler taskSchedulerMessageHandler,
         IPublicWmiMessageHandler publicWmiMessageHandler,
         IDigitalSignatureService digitalSignatureService,
-        IModuleApiMessageHandler startCmdMessageHandler,
+        IModuleApiMessageHandler moduleApiMessageHandler,
         ILogCollectionMessageHandler logCollectionMessageHandler)
     {
         _hostLogger = hostLogger;
@@ -66,7 +66,7 @@ public sealed class NamedPipeService : BackgroundService
         _taskSchedulerMessageHandler = taskSchedulerMessageHandler;
 
         _digitalSignatureService = digitalSignatureService;
-        _moduleApiMessageHandler = startCmdMessageHandler;
+        _moduleApiMessageHandler = moduleApiMessageHandler;
 
         _logCollectionMessageHandler = logCollectionMessageHandler;
 }
@@ -137,7 +137,7 @@ public sealed class NamedPipeService : BackgroundService
             var startCmdTask = _moduleApiMessageHandler.ReceiveMessagesAsync(startCmdInterface);
             var logCollectionTask = _logCollectionMessageHandler.ReceiveMessagesAsync(logCollectionInterface);
 
-            var verificationTasks = new Task[]
+            var receiveTasks = new Task[]
             {
                 registryTask,
                 uefiTask,
@@ -149,7 +149,7 @@ public sealed class NamedPipeService : BackgroundService
                 logCollectionTask
             };
 
-            await Task.WhenAll(verificationTasks)
+            await Task.WhenAll(receiveTasks)
                 .ContinueWith(t =>
                 {
                     _hostLogger.Information("Finished receiving messages");

@@ -31,10 +31,7 @@ using IXVEVO.SecurityDashboard.SystemInterfaces.Uefi;
 using IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using AbstractionLoggerSettings = IXVEVO.SecurityDashboard.Sdk.Configuration.ILoggerSettings;
-using PreprocessorSettingsInContainer = IXVEVO.SecurityDashboard.Host.Services.IPreprocessorSettings;
-using UefiWmiExecutor = IXVEVO.SecurityDashboard.SystemInterfaces.Wmi.HP.IWmiExecutor;
-using WmiExecutor = IXVEVO.SecurityDashboard.ElevatedProcess.MessageHandlers.Wmi.IPublicWmiExecutor;
+using ILoggerSettings = IXVEVO.SecurityDashboard.Sdk.Configuration.ILoggerSettings;
 
 namespace IXVEVO.SecurityDashboard.ElevatedProcess;
 
@@ -126,8 +123,8 @@ internal static class Program
                                 a.Resolve<ISdkDirectoryResolver>()
                             ).GetAwaiter().GetResult()
                         )
-                        .As<AbstractionLoggerSettings>()
-                        .As<PreprocessorSettingsInContainer>()
+                        .As<ILoggerSettings>()
+                        .As<IPreprocessorSettings>()
                         .As<IHostSettings>()
                         .SingleInstance();
 
@@ -166,12 +163,12 @@ internal static class Program
 
                     containerBuilder
                         .RegisterType<PublicWmiExecutor>()
-                        .As<WmiExecutor>()
+                        .As<IPublicWmiExecutor>()
                         .SingleInstance();
 
                     containerBuilder
                         .RegisterType<PrivateWmiExecutor>()
-                        .As<UefiWmiExecutor>()
+                        .As<IWmiExecutor>()
                         .SingleInstance();
 
                     containerBuilder
