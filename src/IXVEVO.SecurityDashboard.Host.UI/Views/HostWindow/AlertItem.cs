@@ -33,8 +33,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             DateTime = alert.DateTime;
             // The alert time is converted to local time before formatting, so the shown string
             // uses the current culture and the machine's time zone.
-            var timeString = DateTime.ToLocalTime();
-            DateTimeString = timeString.ToString();
+            DateTimeString = DateTime.ToLocalTime().ToString();
             // Details can be shown only for alert types with a registered view model; the match is
             // on the exact runtime type, not on base types.
             CanShowAlertDetails = alertViewModelManager.AlertViewModels.ContainsKey(Alert.GetType());

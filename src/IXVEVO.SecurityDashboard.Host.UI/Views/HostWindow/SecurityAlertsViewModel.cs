@@ -166,7 +166,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
             // Set when the selected alert is still present; a reload of one module leaves the
             // alerts of every other module in place, so their selected alert counts as present.
-            var selectedAlertDeleted = sdkIdentifier != null && SelectedAlert != null && SelectedAlert.ModuleId.Id != sdkIdentifier.Id;
+            var selectedAlertStillPresent = sdkIdentifier != null && SelectedAlert != null && SelectedAlert.ModuleId.Id != sdkIdentifier.Id;
             foreach (var (key, alerts) in moduleAlerts)
             {
                 // The selected alert is matched by module and timestamp, so an alert with the same
@@ -178,7 +178,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                     {
                         // add new filter
                         var filter = new AlertFilter { Name = alert.Filter, TotalAlerts = 1 };
-                        filter.PropertyChanged += SecurityAlertsViewModel_PropertyChanged;
+                        filter.PropertyChanged += AlertFilter_PropertyChanged;
                         _alertFilters.Add(filter);
 
                         // The first filter ever added is checked at once so the view has an active
@@ -212,7 +212,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
                     if (thisModule && SelectedAlert?.DateTime == alert.DateTime)
                     {
-                        selectedAlertDeleted = true;
+                        selectedAlertStillPresent = true;
                     }
                 }
             }
@@ -225,7 +225,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
             // If the selected alert is no longer among the reloaded alerts, any open details
             // dialog is closed on the UI thread.
-            if (!selectedAlertDeleted)
+            if (!selectedAlertStillPresent)
             {
                 lock (_selectedAlertDialogViewLock)
                 {
@@ -247,8 +247,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             {
                 AcquireLock();
                 AllAlerts.Clear();
-                var tmp = _moduleAlerts.SelectMany(m => m.Value.Select(x => new AlertItem(x, _alertViewModelManager, m.Key)));
-                AllAlerts.AddRange(tmp);
+                AllAlerts.AddRange(_moduleAlerts.SelectMany(m => m.Value.Select(x => new AlertItem(x, _alertViewModelManager, m.Key))));
             }
             finally
             {
@@ -301,7 +300,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         /// Any change on a filter, including count updates, re-runs the view filter synchronously
         /// on the UI thread.
         /// </summary>
-        private void SecurityAlertsViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void AlertFilter_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             Execute.OnUIThreadSync(() => AlertsView.Refresh());
         }
