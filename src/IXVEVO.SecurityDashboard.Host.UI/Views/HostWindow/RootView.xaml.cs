@@ -89,19 +89,19 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             // TransformFromDevice maps the screen's physical pixels into WPF device-independent
             // units. For example, at 150% scaling a working-area right edge of 2880 pixels becomes
             // 1920 units.
-            var transformToDevice = source.CompositionTarget.TransformFromDevice;
+            var transformFromDevice = source.CompositionTarget.TransformFromDevice;
 
-            var area = transformToDevice.Transform(new Point(currentScreen.WorkingArea.Left, currentScreen.WorkingArea.Top));
-            var areaBottomRight = transformToDevice.Transform(new Point(currentScreen.WorkingArea.Right, currentScreen.WorkingArea.Bottom));
+            var areaTopLeft = transformFromDevice.Transform(new Point(currentScreen.WorkingArea.Left, currentScreen.WorkingArea.Top));
+            var areaBottomRight = transformFromDevice.Transform(new Point(currentScreen.WorkingArea.Right, currentScreen.WorkingArea.Bottom));
 
             // The 10-unit gap keeps the window off the working-area edges.
-            if (Left < area.X)
+            if (Left < areaTopLeft.X)
             {
-                Left = area.X + 10;
+                Left = areaTopLeft.X + 10;
             }
-            if (Top < area.Y)
+            if (Top < areaTopLeft.Y)
             {
-                Top = area.Y + 10;
+                Top = areaTopLeft.Y + 10;
             }
             // Left and Top are corrected first, so this size check uses the moved position.
             // ActualWidth is read but Width is written. For example, with a right edge of 1920,
@@ -140,7 +140,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             e.Handled = true;
         }
 
-        private void ButtonsListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void HamburgerMenuControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Nothing was deselected on the first selection, so skipping it keeps RemovedItems[0]
             // valid below.
@@ -178,12 +178,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 // This is an exact type match, so containers derived from ListBoxItem are not
                 // found.
                 var item = grid.GetAncestors().FirstOrDefault(a => a.GetType() == typeof(ListBoxItem));
-                var selectedmenuhoveritem = HamburgerMenuControl.SelectedItem as MenuItem;
+                var selectedMenuItem = HamburgerMenuControl.SelectedItem as MenuItem;
 
                 // The selected item keeps its selected icon while hovered.
-                if (item is ListBoxItem hoveritem && hoveritem.DataContext is MenuItem hoverviewitem && hoverviewitem != selectedmenuhoveritem)
+                if (item is ListBoxItem hoveredItem && hoveredItem.DataContext is MenuItem hoveredMenuItem && hoveredMenuItem != selectedMenuItem)
                 {
-                    hoverviewitem.Thumbnail = hoverviewitem.HoverThumbnail;
+                    hoveredMenuItem.Thumbnail = hoveredMenuItem.HoverThumbnail;
                 }
             }
         }
@@ -193,12 +193,12 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             if (sender is Grid grid)
             {
                 var item = grid.GetAncestors().FirstOrDefault(a => a.GetType() == typeof(ListBoxItem));
-                var selectedmenuhoveritem = HamburgerMenuControl.SelectedItem as MenuItem;
+                var selectedMenuItem = HamburgerMenuControl.SelectedItem as MenuItem;
 
                 // Return to the normal menu item icon
-                if (item is ListBoxItem hoveritem && hoveritem.DataContext is MenuItem hoverviewitem && hoverviewitem != selectedmenuhoveritem)
+                if (item is ListBoxItem hoveredItem && hoveredItem.DataContext is MenuItem hoveredMenuItem && hoveredMenuItem != selectedMenuItem)
                 {
-                    hoverviewitem.Thumbnail = hoverviewitem.NormalThumbnail;
+                    hoveredMenuItem.Thumbnail = hoveredMenuItem.NormalThumbnail;
                 }
             }
         }
@@ -212,9 +212,9 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 menuControl.IsKeyboardFocusWithin &&
                 e.Key == Key.Enter &&
                 Keyboard.FocusedElement is ListBoxItem selectedOptionItem &&
-                selectedOptionItem.DataContext is OptionsMenuItem viewitem)
+                selectedOptionItem.DataContext is OptionsMenuItem optionsMenuItem)
             {
-                viewitem.OptionsCommand.Execute(null);
+                optionsMenuItem.OptionsCommand.Execute(null);
             }
         }
 

@@ -292,7 +292,7 @@ public class RootViewModel : Conductor<IScreen>
         // run while the window is active and are never registered twice.
         _messageQueueSubscriber = new MessageQueueSubscriber(_messageQueue)
             .Subscribe<ConfigureModuleMessage>(ConfigureModuleMessage.MessageTypeId, HandleConfigureModuleMessage)
-            .Subscribe<HomeMessage>(Host.Services.Messages.HomeMessage.MessageTypeId, HandleHomeMessage)
+            .Subscribe<HomeMessage>(HomeMessage.MessageTypeId, HandleHomeMessage)
             .Subscribe<AlertsMessage>(AlertsMessage.MessageTypeId, HandleAlertsMessage)
             .Subscribe<SettingsMessage>(SettingsMessage.MessageTypeId, HandleSettingsMessage)
             .Subscribe<HelpMessage>(HelpMessage.MessageTypeId, HandleHelpMessage)
@@ -303,7 +303,7 @@ public class RootViewModel : Conductor<IScreen>
         // only when no page is active, so reactivating the window keeps the page that was showing.
         if (ActiveItem is null)
         {
-            _messageQueue.Publish<Services.Messages.HomeMessage>();
+            _messageQueue.Publish<HomeMessage>();
         }
     }
 
