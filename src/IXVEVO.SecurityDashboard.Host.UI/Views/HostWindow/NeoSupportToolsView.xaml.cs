@@ -25,13 +25,13 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 var contentPresenter = sender.FindVisualParent<ContentPresenter>();
                 // Null when the template holds no element named Expander or it is not a
                 // ToggleButton; Enter then does nothing.
-                var ts = contentPresenter?.FindName("Expander") as ToggleButton;
-                if (ts != null)
+                var expander = contentPresenter?.FindName("Expander") as ToggleButton;
+                if (expander != null)
                 {
                     // A collapsed expander means the item has no children, so it is not toggled.
-                    if (ts.Visibility == Visibility.Visible)
+                    if (expander.Visibility == Visibility.Visible)
                     {
-                        ts.IsChecked = !ts?.IsChecked;
+                        expander.IsChecked = !expander.IsChecked;
                     }
                 }
             }

@@ -26,28 +26,28 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
 
         private String GetFeedbackUrl()
         {
-            StringBuilder strb = new StringBuilder(UrlConstants.FeedbackUrl);
+            StringBuilder urlBuilder = new StringBuilder(UrlConstants.FeedbackUrl);
 
             // add culture specific "Q_Language" argument eg "Q_Language=en"
             var culture = CultureInfo.CurrentUICulture;
             string twoLetterISOLanguageName = culture.TwoLetterISOLanguageName;
             // The language is appended first because it opens the query with "?". The country is
             // then added with "&". For example, en-US gives ?Q_Language=en&countryCode=US.
-            strb.Append("?").Append("Q_Language=").Append(Uri.EscapeDataString(twoLetterISOLanguageName));
+            urlBuilder.Append("?").Append("Q_Language=").Append(Uri.EscapeDataString(twoLetterISOLanguageName));
 
             // add user Country code argument eg "&countryCode=us"
             try //RegionInfo.CurrentRegion may throw Argument Exception
             {
                 // The country comes from the current region, not the UI culture, so it can
                 // disagree with the language.
-                string twoLetterISoCountryCode = RegionInfo.CurrentRegion.TwoLetterISORegionName;
-                strb.Append("&").Append("countryCode=").Append(Uri.EscapeDataString(twoLetterISoCountryCode));
+                string twoLetterISORegionName = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+                urlBuilder.Append("&").Append("countryCode=").Append(Uri.EscapeDataString(twoLetterISORegionName));
             } catch (ArgumentException)
             {
                 // Ignore; just don't add the argument
             }
 
-            return strb.ToString();
+            return urlBuilder.ToString();
         }
 
     }

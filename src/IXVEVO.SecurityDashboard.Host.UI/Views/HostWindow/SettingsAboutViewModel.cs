@@ -219,9 +219,7 @@ public class SettingsAboutViewModel : Screen, INeoSettingPage
             _hostLogger.Debug(ex, "Unable to get Fingerprint in AboutViewModel - using the default value of ({Default})", string.Empty);
         }
 
-        var computerID = ProcessFingerprintString(fingerprint);
-
-        return computerID;
+        return ProcessFingerprintString(fingerprint);
     }
 
     /// <summary>
@@ -268,9 +266,7 @@ public class SettingsAboutViewModel : Screen, INeoSettingPage
         sb.AppendLine($"Computer ID: {ComputerID}");
         sb.AppendLine();
 
-        var modules = ModuleDisplayInfos;
-
-        foreach (var m in modules)
+        foreach (var m in ModuleDisplayInfos)
         {
             sb.AppendLine($"{m.Title} {m.DisplayVersion} (module version {m.ModuleVersion})");
             if (!string.IsNullOrEmpty(m.AboutText))

@@ -18,8 +18,8 @@ public partial class SettingsSupportToolsView : UserControl
     {
         if(e.Key is Key.Enter)
         {
-            ContentPresenter? cp = sender.FindVisualParent<ContentPresenter>();
-            if ( cp?.FindName("Expander") is ToggleButton toggleButton && toggleButton.Visibility == System.Windows.Visibility.Visible)
+            ContentPresenter? contentPresenter = sender.FindVisualParent<ContentPresenter>();
+            if ( contentPresenter?.FindName("Expander") is ToggleButton toggleButton && toggleButton.Visibility == System.Windows.Visibility.Visible)
             {
                 toggleButton.IsChecked = toggleButton.IsChecked == null ? null : !(bool)toggleButton.IsChecked;
             }

@@ -34,7 +34,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
     /// Support tools settings page. The sections shown are decided by _sectionsVisibility, which is
     /// recomputed on activation and in IsEmpty.
     /// </summary>
-    public class SettingsSupportToolsViewModel : global::Stylet.Screen, INeoSettingPage
+    public class SettingsSupportToolsViewModel : Screen, INeoSettingPage
     {
         private readonly IAgentUpload _agentUpload;
         private readonly IMessageQueue _messageQueue;
@@ -556,16 +556,16 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 else
                 {
                     // Number each file so that the files don't overwrite each other
-                    for (int count = 0; count < logs.Count; count++)
+                    for (int index = 0; index < logs.Count; index++)
                     {
                         // Several bundles are numbered from 1, and each keeps its own extension.
                         // MyReport.zip with bundles a.zip and b.log gives MyReport (1).zip and
                         // MyReport (2).log.
-                        string newReportName = Path.GetFileNameWithoutExtension(reportName) + string.Format(" ({0})", count + 1) + Path.GetExtension(logs[count]);
+                        string newReportName = Path.GetFileNameWithoutExtension(reportName) + string.Format(" ({0})", index + 1) + Path.GetExtension(logs[index]);
                         // GetDirectoryName can return null, in which case only the bare file name
                         // is used.
                         string finalName = Path.Combine(Path.GetDirectoryName(reportName) ?? "", newReportName);
-                        File.Copy(logs[count], finalName, true);
+                        File.Copy(logs[index], finalName, true);
 
                         // Only the first file written is recorded, so Open folder highlights that
                         // one.
@@ -620,14 +620,14 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             Task.Run(() =>
             {
                 // get %systemroot% which is the drive where windows is installed (usually C:\Windows)
-                string explorerLocn = Path.Combine(Environment.ExpandEnvironmentVariables("%SystemRoot%"), "explorer.exe");
+                string explorerLocation = Path.Combine(Environment.ExpandEnvironmentVariables("%SystemRoot%"), "explorer.exe");
 
                 // The /select, switch opens the folder with the file highlighted. The quotes keep
                 // a path containing spaces as one argument. Disposing the Process after Start
                 // releases only the object and does not close Explorer.
                 string explorerArguments = "/select,\"" + SaveReportLocation + "\"";
                 using Process proc = new Process();
-                proc.StartInfo.FileName = explorerLocn;
+                proc.StartInfo.FileName = explorerLocation;
                 proc.StartInfo.Arguments = explorerArguments;
                 try
                 {

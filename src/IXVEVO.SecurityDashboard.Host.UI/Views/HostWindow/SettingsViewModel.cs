@@ -98,7 +98,7 @@ public sealed class SettingsViewModel : Screen
         }
 
         _messageQueueSubscriber = new MessageQueueSubscriber(_messageQueue)
-            .Subscribe<IXVEVO.SecurityDashboard.Host.Services.Messages.ModuleStateChangeMessage>(ModuleStateChangeMessage.MessageTypeId, HandleStateChange);
+            .Subscribe<ModuleStateChangeMessage>(ModuleStateChangeMessage.MessageTypeId, HandleStateChange);
     }
 
     protected override void OnDeactivate()
@@ -136,7 +136,7 @@ public sealed class SettingsViewModel : Screen
         {
             // Pages that report themselves as empty are left out, so indices into
             // ActiveSettingsItems do not match the order returned by GetSettings.
-            if (setting.GetSettingsViewModel() is INeoSettingPage withIsEmpty && withIsEmpty.IsEmpty())
+            if (setting.GetSettingsViewModel() is INeoSettingPage settingPage && settingPage.IsEmpty())
             {
                 continue;
             }
@@ -229,10 +229,8 @@ public sealed class SettingsViewModel : Screen
         // The flag makes the next ResolveSettingsItemViewModel bind the real page instead of the
         // elevation prompt. That method resets the flag, so it applies to one resolve only.
         _skipNextRequestElevation = true;
-        var newIndex = ActiveSettingsItems.Select((item, i) => new { Item = item, Index = i })
+        SelectedIndex = ActiveSettingsItems.Select((item, i) => new { Item = item, Index = i })
             .First(i => i.Item.Id == settingId).Index;
-        
-        SelectedIndex = newIndex;
     }
 
     private void ElevationRequested(object sender, System.ComponentModel.PropertyChangedEventArgs e)
