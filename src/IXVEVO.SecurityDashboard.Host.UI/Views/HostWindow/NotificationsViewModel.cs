@@ -34,7 +34,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
         private readonly IAgentPolicy _agentPolicy;
         private readonly IUserOptIn _userOptIn;
         private readonly ISettingsManager _settingsManager;
-        private readonly IModuleDisplayOrder _iModuleDisplayOrder;
+        private readonly IModuleDisplayOrder _moduleDisplayOrder;
         private readonly ISuiteFeatureProvider _suiteFeatureProvider;
         private readonly IAlertService _alertService;
         private readonly IHostSettings _hostSettings;
@@ -207,7 +207,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             _agentPolicy = agentPolicy;
             _userOptIn = userOptIn;
             _settingsManager = settingsManager;
-            _iModuleDisplayOrder = moduleDisplayOrder;
+            _moduleDisplayOrder = moduleDisplayOrder;
             _suiteFeatureProvider = suiteFeatureProvider;
             _alertService = alertService;
             _hostSettings = hostSettings;
@@ -332,7 +332,7 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
             // custom notifications, 1 for opt-in and 2 for alerts. For example, module rank 3
             // becomes 13. uint.MaxValue is kept as is, because adding 10 would wrap it round to 9
             // and move an unranked module ahead of ranked ones.
-            uint displayRank = _iModuleDisplayOrder.GetDisplayOrderRank(sdkIdentifier);
+            uint displayRank = _moduleDisplayOrder.GetDisplayOrderRank(sdkIdentifier);
             // Keeps the unranked sentinel so unranked modules sort last.
             if (displayRank == uint.MaxValue)
             {
@@ -524,17 +524,17 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow
                 return;
             }
 
-            var qa = (QuickActionNotification)param;
+            var quickAction = (QuickActionNotification)param;
 
-            if (qa.IsPlainText)
+            if (quickAction.IsPlainText)
             {
-                _messageQueue.Publish(new ConfigureModuleMessage(qa.SdkIdentifier));
+                _messageQueue.Publish(new ConfigureModuleMessage(quickAction.SdkIdentifier));
             }
-            else if (qa.IsAlert)
+            else if (quickAction.IsAlert)
             {
                 _messageQueue.Publish<AlertsMessage>();
             }
-            else if (qa.IsOptIn)
+            else if (quickAction.IsOptIn)
             {
                 _messageQueue.Publish(new SettingsTabMessage(_settingsManager.GeneralTabId));
             }
