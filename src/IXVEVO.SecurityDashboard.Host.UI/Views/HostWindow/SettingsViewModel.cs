@@ -21,17 +21,17 @@ namespace IXVEVO.SecurityDashboard.Host.UI.Views.HostWindow;
 public sealed class SettingsItemViewModel(string title, Guid id, object moduleViewModel) : PropertyChangedBase
 {
     private readonly object _moduleViewModel = moduleViewModel;
-    private UIElement? _viewModel;
+    private UIElement? _view;
 
 
     public string Title { get; } = title;
 
     public Guid Id { get; } = id;
 
-    public UIElement? ViewModel
+    public UIElement? View
     {
-        get => _viewModel;
-        set => SetAndNotify(ref _viewModel, value);
+        get => _view;
+        set => SetAndNotify(ref _view, value);
     }
 
     public object GetSettingsViewModel()
@@ -258,11 +258,11 @@ public sealed class SettingsViewModel : Screen
         // SettingsRequireElevationAttribute and the connection is down.
         if (requiresAccess && !_connection.IsConnected())
         {
-            selectedItem.ViewModel = _viewManager.CreateAndBindViewForModelIfNecessary(_uacViewModel);
+            selectedItem.View = _viewManager.CreateAndBindViewForModelIfNecessary(_uacViewModel);
         }
         else
         {
-            selectedItem.ViewModel = _viewManager.CreateAndBindViewForModelIfNecessary(selectedItem.GetSettingsViewModel());
+            selectedItem.View = _viewManager.CreateAndBindViewForModelIfNecessary(selectedItem.GetSettingsViewModel());
         }
 
         _skipNextRequestElevation = false;
